@@ -10,11 +10,11 @@ using IXVOTRA.BLL.NngService.ConfigHelper;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.Platform;
-using Obdalio.Business.PressureModule;
-using Obdalio.Core;
-using Obdalio.Log;
-using Obdalio.OS;
-using Obdalio.OS.Native;
+using Xmas12.Business.PressureModule;
+using Xmas12.Core;
+using Xmas12.Log;
+using Xmas12.OS;
+using Xmas12.OS.Native;
 
 namespace IXVOTRA.BLL
 {

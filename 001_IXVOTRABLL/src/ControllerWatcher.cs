@@ -3,8 +3,8 @@ using IXVOTRA.BLL.Controller.Liquid.Board;
 using IXVOTRA.BLL.NngService;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter;
-using Obdalio.Business.PressureModule;
-using Obdalio.Core;
+using Xmas12.Business.PressureModule;
+using Xmas12.Core;
 
 namespace IXVOTRA.BLL
 {

@@ -16,12 +16,12 @@ using IXVOTRA.Common;
 using IXVOTRA.Common.Enum;
 using IXVOTRA.ConfigCenter;
 using IXVOTRA.Platform;
-using Obdalio.Business.PressureModule;
-using Obdalio.Core;
-using Obdalio.DotNetEx;
-using Obdalio.Log;
-using Obdalio.OS;
-using Obdalio.OS.Native;
+using Xmas12.Business.PressureModule;
+using Xmas12.Core;
+using Xmas12.DotNetEx;
+using Xmas12.Log;
+using Xmas12.OS;
+using Xmas12.OS.Native;
 
 namespace IXVOTRA.BLL
 {
@@ -36,6 +36,7 @@ namespace IXVOTRA.BLL
         private static BaseController s_Controller;
         private static Form s_MainForm;
         internal static BaseController Controller { get => s_Controller; }
+        internal static Form MainForm { get => s_MainForm; }
 
         /// <summary>
         ///  The main entry point for the application.
@@ -120,7 +121,7 @@ namespace IXVOTRA.BLL
         {
             // 启动核心控制器
             BaseController controller = null;
-            if (Obdalio.OS.Helper.IsIPCMachine || true)
+            if (Xmas12.OS.Helper.IsIPCMachine || true)
             {
                 if (isFirstInitialization) PlatformManager.Initialize();
                 // 加载控制器

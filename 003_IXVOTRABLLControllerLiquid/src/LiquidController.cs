@@ -331,7 +331,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                         }
                         // Shared read/write lets the log be read during the run. WriteThrough
                         // sends each write straight to disk.
-                        using (FileStream fs = System.IO.File.Open(filePath, new FileStreamOptions() { Access = FileAccess.ReadWrite, Mode = FileMode.OpenOrCreate, Share = FileShare.ReadWrite, Options = FileOptions.WriteThrough })) {
+                        using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite, 4096, FileOptions.WriteThrough)) {
                             if (LiquidBoard.ReciprocationControlInUpperLimit(
                                     this.Status,
                                     currentPressureUpperLimit_mbar,
@@ -392,7 +392,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                         if (!Directory.Exists(Path.GetDirectoryName(filePath))) {
                             Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                         }
-                        using (FileStream fs = System.IO.File.Open(filePath, new FileStreamOptions() { Access = FileAccess.ReadWrite, Mode = FileMode.OpenOrCreate, Share = FileShare.ReadWrite, Options = FileOptions.WriteThrough })) {
+                        using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite, 4096, FileOptions.WriteThrough)) {
                             if (LiquidBoard.ReciprocationControlInLowerLimit(
                                s, currentPressureUpperLimit_mbar,
                                reciprocationControlPresetTargetPressure_mbar,

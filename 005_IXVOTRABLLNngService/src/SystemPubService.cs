@@ -85,6 +85,9 @@ namespace IXVOTRA.BLL.NngService
             return _Instance.PubSend(topic.ToString(), model, serializeType);
         }
 
+        /// <summary>Publishes one controller live frame (see ControllerLivePublisher).</summary>
+        internal static int SendControllerLiveData(IXVOTRA.NngClient.Model.LiveData model) => Send(Topic.LivePubControllerLiveData, model);
+
         #region Event Subscribe
         /// <summary>
         /// 初始化DataGetter

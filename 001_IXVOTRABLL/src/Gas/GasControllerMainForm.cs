@@ -20,9 +20,9 @@ using IXVOTRA.BLL.Diagnosis.Logs;
 using IXVOTRA.BLL.ExtInterface;
 using IXVOTRA.BLL.Test;
 using IXVOTRA.Common.CConf;
-using Obdalio.Business.PressureModule;
-using Obdalio.Core;
-using Obdalio.OS.Threading;
+using Xmas12.Business.PressureModule;
+using Xmas12.Core;
+using Xmas12.OS.Threading;
 
 namespace IXVOTRA.BLL.Gas
 {
@@ -205,7 +205,7 @@ namespace IXVOTRA.BLL.Gas
             var pressureModule = GasControlBoard.Instance.PositiveSupplyPM;
             // Converts the module's upper range value, scaled by 1e-3, from the channel's unit
             // into the controller's display unit.
-            double targetURV = Obdalio.Core.Unit.Convert(pressureModule.Channel.Range.URV * 1e-3, pressureModule.Channel.PUnit, GasController.PressureUnit);
+            double targetURV = Xmas12.Core.Unit.Convert(pressureModule.Channel.Range.URV * 1e-3, pressureModule.Channel.PUnit, GasController.PressureUnit);
             if (double.IsNaN(targetURV))
                 ndigit = 0;
 
@@ -218,10 +218,10 @@ namespace IXVOTRA.BLL.Gas
 
             // Supply pressure converted from kPa to the display unit, then formatted with ndigit
             // decimals.
-            var ThePSupplyValue = Obdalio.Core.PressureUnit.ConvertFromKPa(GasControlBoard.Instance.Livedata.PSupply_kPa, GasController.PressureUnit);
-            var psp = Obdalio.DotNetEx.XConvert.ToString(ThePSupplyValue, ndigit, true);
+            var ThePSupplyValue = Xmas12.Core.PressureUnit.ConvertFromKPa(GasControlBoard.Instance.Livedata.PSupply_kPa, GasController.PressureUnit);
+            var psp = Xmas12.DotNetEx.XConvert.ToString(ThePSupplyValue, ndigit, true);
 
-            Obdalio.Core.XVersion gasLoaderFirmwareVersion = null;
+            Xmas12.Core.XVersion gasLoaderFirmwareVersion = null;
             GasController.GasBoard.ControlCommands.GetLoaderFirmwareVersion(out gasLoaderFirmwareVersion);
         }
 

@@ -219,7 +219,7 @@ namespace IXVOTRA.BLL.Liquid
             {
                 // The value is always sent as gauge pressure in kPa, so "10" requests 10 kPa
                 // gauge.
-                this.LiquidController.SetControl(Obdalio.Core.PressureType.Gauge,target , Obdalio.Core.PressureUnit.kPa);
+                this.LiquidController.SetControl(Xmas12.Core.PressureType.Gauge,target , Xmas12.Core.PressureUnit.kPa);
                 this.btnTarget.Text = $"Target: {target}";
             }
         }

@@ -3,8 +3,8 @@ using IXVOTRA.BLL.App.Steps.Auto;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.NngService;
 using IXVOTRA.Common.Enum;
-using Obdalio.Business.Output;
-using Obdalio.Core;
+using Xmas12.Business.Output;
+using Xmas12.Core;
 
 namespace IXVOTRA.BLL.Test
 {

@@ -1,0 +1,26 @@
+using Xmas12.Business.Simulators;
+using Xmas12.Log;
+
+namespace IXVOTRA.Platform
+{
+    /// <summary>Sets up the machine box and powers the control board (here the simulated one).</summary>
+    public static class PlatformManager
+    {
+        public static bool IsInitialized { get; private set; }
+
+        public static void Initialize()
+        {
+            IsInitialized = true;
+            LogHelper.Info("Platform initialized: {0}", Environment.MachineName);
+        }
+
+        public static void PowerOnController() => SimulatedBoard.Instance.PowerOn();
+
+        /// <summary>Powers the board off.</summary>
+        public static void Unitialize()
+        {
+            SimulatedBoard.Instance.PowerOff();
+            IsInitialized = false;
+        }
+    }
+}

@@ -1,0 +1,61 @@
+// Stand-in for the outside library's OS helpers (Xmas12.OS, Xmas12.OS.Native, Xmas12.OS.Threading).
+using System.Diagnostics;
+using Xmas12.Log;
+
+namespace Xmas12.OS
+{
+    public static class Helper
+    {
+        /// <summary>True only on a Windows host whose environment sets IXVOTRA_IPC=1 (the product's panel PC).</summary>
+        public static bool IsIPCMachine =>
+            Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.GetEnvironmentVariable("IXVOTRA_IPC") == "1";
+    }
+}
+
+namespace Xmas12.OS.Native
+{
+    public static class NativeMethods
+    {
+        /// <summary>Whether a process of this name runs here (names compared without ".exe", ignoring case).</summary>
+        public static bool IsProcessRunning(string exeName)
+        {
+            string name = Bare(exeName);
+            if (name.Length == 0) return false;
+            try
+            {
+                foreach (Process p in Process.GetProcesses())
+                    using (p)
+                    {
+                        try { if (string.Equals(Bare(p.ProcessName), name, StringComparison.OrdinalIgnoreCase)) return true; }
+                        catch (InvalidOperationException) { } // exited meanwhile
+                    }
+            }
+            catch (Exception ex) { LogHelper.Error(ex); }
+            return false;
+        }
+
+        private static string Bare(string name)
+        {
+            name = name?.Trim() ?? "";
+            return name.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) ? name.Substring(0, name.Length - 4) : name;
+        }
+    }
+}
+
+namespace Xmas12.OS.Threading
+{
+    public static class ThreadHelper
+    {
+        /// <summary>Polls <paramref name="condition"/> until it holds or the timeout passes; returns whether it held.</summary>
+        public static bool SleepUntil(Func<bool> condition, int timeoutMs, int pollMs = 50)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds >= timeoutMs) return false;
+                Thread.Sleep(Math.Max(1, pollMs));
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using IXVOTRA.BLL;
+using IXVOTRA.BLL.Controller;
+using IXVOTRA.BLL.Controller.Liquid;
+using Xmas12.Business.Simulators;
+
+namespace IXVOTRA.Tests
+{
+    /// <summary>Starts the program's own controller path once per board kind, on ports of its own.</summary>
+    internal static class TestHost
+    {
+        private static readonly object s_Lock = new object();
+
+        static TestHost()
+        {
+            Environment.SetEnvironmentVariable("IXVOTRA_PORT", "5760");
+            Environment.SetEnvironmentVariable("XMAS12_EXIT_PORT", "47901");
+        }
+
+        /// <summary>The running controller of the given kind, built by Program.InitializeController.</summary>
+        public static BaseController Controller(bool liquid)
+        {
+            lock (s_Lock)
+            {
+                var board = SimulatedBoard.Instance;
+                board.IsOnline = true;
+                board.IsLiquid = liquid;
+                if (!(Program.Controller is LiquidController == liquid && Program.Controller != null))
+                {
+                    Program.Controller?.UnInitialize();
+                    Program.InitializeController(Program.Controller == null);
+                }
+                Program.Controller.SetMeasure();
+                return Program.Controller;
+            }
+        }
+
+        /// <summary>Waits until the condition holds; false after the timeout.</summary>
+        public static bool WaitFor(Func<bool> condition, int timeoutMs = 10000)
+        {
+            var end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.Now > end) return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+    }
+}
