@@ -21,6 +21,7 @@ namespace IXVOTRA.Tests
             Assert.Equal(100, PowerOnSeflTest.Progress);
             Assert.Equal(SystemStatus.Ok, XEnvironment.SystemStatus);
 
+            for (int i = 0; i < 3; i++) { TestHost.Controller(false); TestHost.Controller(true); }
             var gas = TestHost.Controller(false);
             Assert.IsType<GasController>(gas);
             Assert.IsType<GasControllerMainForm>(Program.MainForm);

@@ -178,8 +178,14 @@ namespace IXVOTRA.BLL
                 // Unhook before closing the old form, so that its FormClosed does not call
                 // NotifyToExit and end the process.
                 s_MainForm.FormClosed -= MainForm_FormClosed;
-                s_MainForm.Close();
-                s_MainForm.Dispose();
+                // The form runs its modal loop on its own thread, so it is closed and disposed there.
+                Form oldForm = s_MainForm;
+                Action closeForm = () =>
+                {
+                oldForm.Close();
+                oldForm.Dispose();
+                };
+                if (oldForm.IsHandleCreated && oldForm.InvokeRequired) oldForm.Invoke(closeForm); else closeForm();
                 s_MainForm = null;
             }
             Form mainForm = null;
