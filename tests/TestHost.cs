@@ -12,8 +12,9 @@ namespace IXVOTRA.Tests
 
         static TestHost()
         {
-            Environment.SetEnvironmentVariable("IXVOTRA_PORT", "5760");
-            Environment.SetEnvironmentVariable("XMAS12_EXIT_PORT", "47901");
+            int port = int.TryParse(Environment.GetEnvironmentVariable("IXVOTRA_TEST_PORT"), out int p) ? p : 5760;
+            Environment.SetEnvironmentVariable("IXVOTRA_PORT", port.ToString());
+            Environment.SetEnvironmentVariable("XMAS12_EXIT_PORT", (port + 10).ToString());
         }
 
         /// <summary>The running controller of the given kind, built by Program.InitializeController.</summary>

@@ -1,4 +1,4 @@
-using Obdalio.Log;
+using Xmas12.Log;
 using IXVOTRA.NngClient.API;
 using System;
 using System.Collections.Generic;
@@ -40,6 +40,7 @@ namespace Configuration
                 var oldCultureInfo = oldIsCustom ? GetCurrentCustomCultureInfo(UserConfig.Instance.CurrentCulture) : GetCurrentCultureInfo(UserConfig.Instance.CurrentCulture);
 
                 UserConfig.Instance.CurrentCulture = language;
+                UserConfig.Instance.IsCustomCulture = isCustom;
                 UserConfig.Instance.Save();
                 SystemAPI.SetLanguage(language, false);
                 var name = GetCurrentLanguageName(language);

@@ -1,4 +1,4 @@
-using Obdalio.Log;
+using Xmas12.Log;
 using System;
 using System.Collections.Generic;
 using System.IO;

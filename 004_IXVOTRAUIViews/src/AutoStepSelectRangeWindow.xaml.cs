@@ -17,7 +17,7 @@ namespace IXVOTRA.UI.Views
                                                                          new PropertyMetadata(new ObservableCollection<ModuleMenuItem>()));
 
         public static readonly DependencyProperty CurrentRangeSelectionModeProperty = DependencyProperty.Register("CurrentRangeSelectionMode", typeof(RangeSelectionMode), typeof(AutoStepSelectRangeWindow),
-                                                                                      new PropertyMetadata(null));
+                                                                                      new PropertyMetadata(RangeSelectionMode.Auto));
 
         public ObservableCollection<ModuleMenuItem> MenuItemList
         {

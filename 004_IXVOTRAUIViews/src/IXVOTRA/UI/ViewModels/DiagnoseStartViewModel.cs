@@ -220,7 +220,7 @@ namespace IXVOTRA.UI.ViewModels
 
         private void ReceiveLiquidCircuitInfo(IXVOTRA.NngComm.BusinessModel.Controller.LiquidCircuitInfo info)
         {
-            LiquidCircuitInfo.PistonOut = info.PumpOutText;
+            LiquidCircuitInfo.PistonOut = info.PistonOutText;
             LiquidCircuitInfo.PistonPos = info.PistonPosText;
             LiquidCircuitInfo.PistonRpm = info.PistonRpm;
             LiquidCircuitInfo.PumpOut = info.PumpOutText;
