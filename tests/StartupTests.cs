@@ -25,7 +25,7 @@ namespace IXVOTRA.Tests
             var gas = TestHost.Controller(false);
             Assert.IsType<GasController>(gas);
             Assert.IsType<GasControllerMainForm>(Program.MainForm);
-            Assert.Equal("SIM-0001", gas.Board.SerialNumber);
+            Assert.Equal(SimulatedBoard.Instance.SerialNumber, gas.Board.SerialNumber);
         }
 
         [Fact]

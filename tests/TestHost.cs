@@ -29,6 +29,7 @@ namespace IXVOTRA.Tests
                 {
                     Program.Controller?.UnInitialize();
                     Program.InitializeController(Program.Controller == null);
+                    WaitFor(() => Program.MainForm.IsHandleCreated);
                 }
                 Program.Controller.SetMeasure();
                 return Program.Controller;

@@ -31,7 +31,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
         public override ControlBoard Board {
             get { return LiquidBoard; }
         }
-        private bool ReciprocationControlIsInitFlag = false;
+        private static bool ReciprocationControlIsInitFlag = false;
 
         public LiquidController(XVersion firmwareVersion, XVersion hardwareVersion) : base(firmwareVersion, hardwareVersion) {
         }

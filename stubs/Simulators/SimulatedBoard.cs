@@ -17,7 +17,7 @@ namespace Xmas12.Business.Simulators
         /// <summary>Progress of the running task or control: 100 done, above 100 failed.</summary>
         public int Progress;
         public double Target_kPa, Pressure_kPa, Piston_mm, Accumulator_kPa, PSupply_kPa, VSupply_kPa, Temperature;
-        public bool IsDoorOpen;
+        public bool IsDoorOpen, IsExternalModuleAttached;
         public byte Valves, DigitalOutputs;
 
         public SimulatedState Clone() => (SimulatedState)MemberwiseClone();
@@ -136,7 +136,8 @@ namespace Xmas12.Business.Simulators
                 double goal = s.Mode == SimulatedMode.Control ? s.Target_kPa : s.Mode == SimulatedMode.Measure || s.Mode == SimulatedMode.Task ? s.Pressure_kPa : 0;
                 double step = (goal - s.Pressure_kPa) * Math.Min(1, 3 * dt);
                 s.Pressure_kPa = Math.Abs(goal - s.Pressure_kPa) < 0.01 ? goal : s.Pressure_kPa + step;
-                s.Piston_mm = Math.Max(0, Math.Min(60, s.Piston_mm + step * 1e-3));
+                // The piston follows the pressure unless a task moves it.
+                if (_TaskStep == null) s.Piston_mm = Math.Max(0, Math.Min(60, s.Piston_mm + step * 1e-3));
                 if (_TaskStep != null)
                 {
                     if (s.Progress < 100) s.Progress = _TaskStep(s);

@@ -19,6 +19,7 @@ namespace IXVOTRA.BLL.Controller
         private readonly ManualResetEvent _BreakWaiting = new ManualResetEvent(false);
         private BaseController _Controller;
         private Thread _Watcher;
+        private Task _Sequence = Task.CompletedTask;
 
         private FrontDoorManager() { }
 
@@ -52,7 +53,8 @@ namespace IXVOTRA.BLL.Controller
                     {
                         IsFrontDoorOpened = opened;
                         if (!opened) _ClosedEvent.Set();
-                        else if (MfrConfigManager.GetCommonBoardFeatureConfig().CheckFrontDoorEnable) RunOpened();
+                        // The sequence runs beside this loop, which goes on watching for the door to close.
+                        else if (_Sequence.IsCompleted && MfrConfigManager.GetCommonBoardFeatureConfig().CheckFrontDoorEnable) _Sequence = Task.Run(RunOpened);
                     }
                 }
                 catch (Exception ex)

@@ -46,9 +46,17 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
 
         protected override void UpdateLivedata(SimulatedState s)
         {
+            var exA = ExternalModules[0];
+            if (exA.IsOnline != s.IsExternalModuleAttached)
+            {
+                exA.IsOnline = s.IsExternalModuleAttached;
+                if (exA.IsOnline) PressureModuleConfigLoadingHandle?.Invoke(exA, this);
+                RaiseControlableModulesChanged(exA, exA.IsOnline);
+            }
             SetPV(IPMH, s.Pressure_kPa);
             SetPV(IPML, Math.Min(1000, s.Pressure_kPa));
             SetPV(ATMRefModule, 101.325);
+            SetPV(exA, s.Pressure_kPa);
             foreach (var pm in Modules) pm.PMCommands.Temperature = (float)s.Temperature;
             bool controlling = s.Mode == SimulatedMode.Control;
             var module = ControllingModule;
@@ -65,6 +73,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 PumpSourcePressure = (float)(controlling ? s.Pressure_kPa * 0.1 : 0),
                 SuperchargeFrontPressure = (float)(controlling ? s.Pressure_kPa * 0.05 : 0),
                 PistonPosition = (float)s.Piston_mm,
+                ExtAPressure = exA.IsOnline ? (float)s.Pressure_kPa : 0,
                 Atmosphere = 101.325f,
                 ATMReferenceType = 1,
                 SwitchByte = s.Valves,

@@ -20,6 +20,8 @@ namespace IXVOTRA.BLL.Controller.Board
         protected static SimulatedBoard Device => SimulatedBoard.Instance;
 
         private Thread _Daemon;
+        /// <summary>Keeps the daemon's reading apart from a reload of the modules.</summary>
+        protected readonly object _ModulesLock = new object();
         private readonly ManualResetEvent _DaemonRunning = new ManualResetEvent(false);
         private readonly Dictionary<ControllerProcessTestType, string> _DiagnosticMessages = new Dictionary<ControllerProcessTestType, string>();
 
@@ -87,21 +89,26 @@ namespace IXVOTRA.BLL.Controller.Board
         {
             if (!Device.Answers) { SetConnectionStatus(BoardConnectionStatus.DisconnectedWithError); return false; }
             SerialNumber = Device.SerialNumber;
-            Modules.Clear();
-            ControllingFunctionItem = null;
-            CreateModules();
-            foreach (var pm in Modules.Where(o => o.IsOnline))
+            lock (_ModulesLock)
             {
-                PressureModuleConfigLoadingHandle?.Invoke(pm, this);
-                if (pm is TelveriaPressureModule tpm && IsControllable(tpm)) OnControlableModulesChanged?.Invoke(this, tpm, true);
+                Modules.Clear();
+                ControllingFunctionItem = null;
+                CreateModules();
+                foreach (var pm in Modules.Where(o => o.IsOnline))
+                {
+                    PressureModuleConfigLoadingHandle?.Invoke(pm, this);
+                    if (pm is TelveriaPressureModule tpm && IsControllable(tpm)) RaiseControlableModulesChanged(tpm, true);
+                }
+                UpdateLivedata(Device.Read());
             }
-            UpdateLivedata(Device.Read());
             SetConnectionStatus(BoardConnectionStatus.Connected);
             SelectControllingFunctionItem(Modules.Where(o => o.IsOnline && o is TelveriaPressureModule tpm && IsControllable(tpm)).Select(o => o.Channel.SelectedPressureFunctionalItem).FirstOrDefault());
             return true;
         }
 
         protected virtual bool IsControllable(TelveriaPressureModule pm) => pm.IsInnerModule;
+
+        protected void RaiseControlableModulesChanged(TelveriaPressureModule pm, bool isAdd) => OnControlableModulesChanged?.Invoke(this, pm, isAdd);
 
         /// <summary>Stops the daemon and leaves the board idle.</summary>
         public bool UnInitialize()
@@ -149,8 +156,11 @@ namespace IXVOTRA.BLL.Controller.Board
                         SetConnectionStatus(BoardConnectionStatus.DisconnectedWithError);
                         continue;
                     }
-                    UpdateLivedata(Device.Read());
-                    OnLivedataUpdating?.Invoke(this);
+                    lock (_ModulesLock)
+                    {
+                        UpdateLivedata(Device.Read());
+                        OnLivedataUpdating?.Invoke(this);
+                    }
                 }
                 catch (Exception ex)
                 {
