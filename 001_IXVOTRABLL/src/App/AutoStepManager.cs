@@ -198,7 +198,7 @@ namespace IXVOTRA.BLL.App.Steps.Auto
             bool up = index < _UpCount;
             var info = new AutoStepRunningInfo
             {
-                Current = new AutoStepPoint { IsUpProcess = up, Value = value, ProcessPointIndex = up ? index : index - _UpCount + 1, ProcessPointsCount = up ? _UpCount : _UpCount - 1 },
+                Current = new AutoStepPoint { IsUpProcess = up, Value = value, ProcessPointIndex = up ? index : index - _UpCount, ProcessPointsCount = up ? _UpCount : _UpCount - 1 },
                 CycleIndex = _Cycle,
                 Cycles = Math.Max(1, _Option.Cycles),
             };
