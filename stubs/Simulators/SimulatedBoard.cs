@@ -1,7 +1,7 @@
 // Stand-in for the pressure controller's control board (a device): a plain simulated board that
 // keeps its state and lets the pressure move toward the target. It is chosen and taken off line
 // by the file settings/board.json beside the program ({"Kind":"liquid"|"gas","Online":true,
-// "SerialNumber":"..."}) or by the environment variable IXVOTRA_BOARD (liquid, gas).
+// "SerialNumber":"...","DoorOpen":false}) or by the environment variable IXVOTRA_BOARD (liquid, gas).
 using Newtonsoft.Json.Linq;
 
 namespace Xmas12.Business.Simulators
@@ -63,6 +63,7 @@ namespace Xmas12.Business.Simulators
                 if (o["Kind"] != null && Environment.GetEnvironmentVariable("IXVOTRA_BOARD") == null) IsLiquid = !string.Equals((string)o["Kind"], "gas", StringComparison.OrdinalIgnoreCase);
                 if (o["Online"] != null) IsOnline = (bool)o["Online"];
                 if (o["SerialNumber"] != null) SerialNumber = (string)o["SerialNumber"];
+                if (o["DoorOpen"] != null) { bool open = (bool)o["DoorOpen"]; Write(st => st.IsDoorOpen = open); }
             }
             catch (Exception) { }
         }
