@@ -17,7 +17,11 @@ namespace IXVOTRA.BLL.ExtInterface
     /// <summary>An external I/O interface of the machine.</summary>
     public abstract class ExtInterfaceBase
     {
+        protected ExtInterfaceBase(BaseController controller = null) { Controller = controller; }
+
         public virtual string Name => GetType().Name;
+        /// <summary>The controller the interface was made for (none for the outputs).</summary>
+        public BaseController Controller { get; }
         public ExtInterfaceRunningMode RunningMode { get; } = new ExtInterfaceRunningMode();
         public bool IsRunning { get; private set; }
 
@@ -37,8 +41,8 @@ namespace IXVOTRA.BLL.ExtInterface
 
         public bool IsOn => (SimulatedBoard.Instance.Read().DigitalOutputs & (1 << _Bit)) != 0;
 
-        /// <summary>Switches the output; refused while the service is suspended or the board does not answer.</summary>
-        public bool SetStatus(bool on) => !ExtendInterfaceService.Instance.IsSuspended && Switch(on);
+        /// <summary>Switches the output; refused while the service is stopped or suspended or the board does not answer.</summary>
+        public bool SetStatus(bool on) => ExtendInterfaceService.Instance.IsStarted && !ExtendInterfaceService.Instance.IsSuspended && Switch(on);
 
         /// <summary>Switches the output whatever the service does (the test dialog).</summary>
         public bool Switch(bool on)
@@ -52,17 +56,13 @@ namespace IXVOTRA.BLL.ExtInterface
     /// <summary>The zero returner of a liquid machine.</summary>
     public class ZeroReturnerInterface : ExtInterfaceBase
     {
-        public ZeroReturnerInterface(LiquidController controller) { Controller = controller; }
-
-        public LiquidController Controller { get; }
+        public ZeroReturnerInterface(LiquidController controller) : base(controller) { }
     }
 
     /// <summary>The gas-liquid separator of a gas machine.</summary>
     public class GasLiquidSeparatorInterface : ExtInterfaceBase
     {
-        public GasLiquidSeparatorInterface(GasController controller) { Controller = controller; }
-
-        public GasController Controller { get; }
+        public GasLiquidSeparatorInterface(GasController controller) : base(controller) { }
     }
 
     /// <summary>Holds and runs the external interfaces and the two digital outputs.</summary>
@@ -81,12 +81,12 @@ namespace IXVOTRA.BLL.ExtInterface
 
         public IList<ExtInterfaceBase> Interfaces { get { lock (_Interfaces) return _Interfaces.ToList(); } }
 
-        /// <summary>One interface per kind: a new one replaces the one before.</summary>
+        /// <summary>One interface per kind, all of one controller: a new one replaces the one of its kind and those of an earlier controller.</summary>
         public void RegisterInterface(ExtInterfaceBase extInterface)
         {
             lock (_Interfaces)
             {
-                foreach (var old in _Interfaces.Where(o => o.GetType() == extInterface.GetType()).ToList())
+                foreach (var old in _Interfaces.Where(o => o.GetType() == extInterface.GetType() || o.Controller != extInterface.Controller).ToList())
                 {
                     old.Stop();
                     _Interfaces.Remove(old);

@@ -36,6 +36,7 @@ namespace IXVOTRA.BLL.Test
 
         private void SwitchOutput(DOInterface output, CheckBox box)
         {
+            if (box.Checked == output.IsOn) return;
             bool done = output.Switch(box.Checked);
             lblStatus.Text = $"{output.Name} {(box.Checked ? "on" : "off")}: {(done ? "done" : "refused")}";
             if (!done) box.Checked = output.IsOn;
