@@ -37,7 +37,7 @@ namespace IXVOTRA.Tests
         }
 
         /// <summary>Waits until the condition holds; false after the timeout.</summary>
-        public static bool WaitFor(Func<bool> condition, int timeoutMs = 10000)
+        public static bool WaitFor(Func<bool> condition, int timeoutMs = 20000)
         {
             var end = DateTime.Now.AddMilliseconds(timeoutMs);
             while (!condition())

@@ -14,6 +14,14 @@ namespace IXVOTRA.ConfigCenter.Config
         public WLANConfig WLAN { get; set; } = new();
         /// <summary>Stored filter settings, one entry per pressure module.</summary>
         public List<ModuleFilterConfig> ModuleFilters { get; set; } = new();
+        public ExtInterfaceConfig ExtInterface { get; set; } = new();
+    }
+
+    /// <summary>What the digital outputs DRV1 and DRV2 are used for.</summary>
+    public class ExtInterfaceConfig
+    {
+        public IXVOTRA.BLL.ExtInterface.ExtendInterfaceRunningMode DRV1Mode { get; set; }
+        public IXVOTRA.BLL.ExtInterface.ExtendInterfaceRunningMode DRV2Mode { get; set; }
     }
 
     /// <summary>The user's own pressure units.</summary>

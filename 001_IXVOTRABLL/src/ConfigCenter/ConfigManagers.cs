@@ -39,6 +39,8 @@ namespace IXVOTRA.ConfigCenter
         public static WLANConfig GetWALNConfig() => Current.WLAN;
 
         public static List<ModuleFilterConfig> GetModuleFilterConfig() => Current.ModuleFilters;
+
+        public static ExtInterfaceConfig GetExtInterfaceConfig() => Current.ExtInterface;
     }
 
     /// <summary>The manufacturer settings, read from settings/product.json (defaults when it is missing).</summary>

@@ -1,3 +1,4 @@
+using IXVOTRA.ConfigCenter;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Gas;
 using IXVOTRA.BLL.Controller.Liquid;
@@ -95,8 +96,12 @@ namespace IXVOTRA.BLL.ExtInterface
             }
         }
 
+        /// <summary>Starts the interfaces; the outputs take their modes from the user settings.</summary>
         public void Start(BaseController controller)
         {
+            var modes = UserConfigManager.GetExtInterfaceConfig();
+            DRV1.RunningMode.Mode = modes.DRV1Mode;
+            DRV2.RunningMode.Mode = modes.DRV2Mode;
             foreach (var i in Interfaces) i.Start(controller);
             IsStarted = true;
         }
