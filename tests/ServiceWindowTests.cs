@@ -279,7 +279,9 @@ namespace IXVOTRA.Tests
             string logs = Path.Combine(ConfigDefine.CurrentPath, "../../../logs");
             int before = Directory.Exists(logs) ? Directory.GetFiles(logs).Length : 0;
             var seen = new List<SystemStatus>();
-            drv1.RunningMode.Mode = ExtendInterfaceRunningMode.PressureReciprocationControl;
+            var modes = IXVOTRA.ConfigCenter.UserConfigManager.GetExtInterfaceConfig();
+            modes.DRV1Mode = ExtendInterfaceRunningMode.PressureReciprocationControl;
+            ExtendInterfaceService.Instance.Start(controller);
             try
             {
                 controller.SetControl(PressureType.Gauge, 50000, PressureUnit.kPa);
@@ -292,7 +294,8 @@ namespace IXVOTRA.Tests
             }
             finally
             {
-                drv1.RunningMode.Mode = ExtendInterfaceRunningMode.None;
+                modes.DRV1Mode = ExtendInterfaceRunningMode.None;
+                ExtendInterfaceService.Instance.Start(controller);
                 drv1.Switch(false);
                 controller.SetMeasure();
             }
