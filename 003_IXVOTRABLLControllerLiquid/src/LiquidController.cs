@@ -153,7 +153,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
         internal void InitializeReciprocationControl() {
             if (ReciprocationControlIsInitFlag) { return; }
 
-            Task.Run(ReciprocationControl_DetectionTaskMethod);
+            Task.Factory.StartNew(ReciprocationControl_DetectionTaskMethod, TaskCreationOptions.LongRunning);
         }
 
         /// <summary>
