@@ -32,7 +32,6 @@ namespace IXVOTRA.Common
         public static string SystemPubIpcURI => "ipc://IXVOTRA.SystemPub";
         public static string SystemPubTcpURI => $"tcp://{Host}:{BasePort}";
 
-        public static string ControllerRepInprocURI => "inproc://IXVOTRA.ControllerRep";
         public static string ControllerRepTcpURI => $"tcp://{Host}:{BasePort + 1}";
     }
 

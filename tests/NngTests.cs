@@ -98,7 +98,7 @@ public class NngTests
     public void LiveTopicsCarryTheSettingsHardwareAndTrackedDiagnosis()
     {
         TestHost.Controller(true);
-        LiveDiagnosis.Raise(9701, ExceptionLevel.Error, ExceptionLogLevel.Tracking, "p1");
+        LiveDiagnosis.ExceptionMgr.Raise(9701, ExceptionLevel.Error, ExceptionLogLevel.Tracking, "p1");
         try
         {
             using (var sub = new Listener())
@@ -114,7 +114,7 @@ public class NngTests
                 foreach (var t in new[] { Topic.LivePubGPIB, Topic.LivePubBluetooth, Topic.LivePubWifi }) sub.Wait<JObject>(t);
             }
         }
-        finally { LiveDiagnosis.Clear(9701); }
+        finally { LiveDiagnosis.ExceptionMgr.Clear(9701); }
     }
 
     [Fact]
@@ -152,7 +152,7 @@ public class NngTests
             foreach (int value in new[] { 42, was })
             {
                 progress.SetValue(null, value);
-                Assert.Equal(value, req.Request<SystemInfo>(RequestTopic.GetSystemInfo, null).PowerOnSeflTestProgress);
+                Assert.Equal(value, JsonConvert.DeserializeObject<SystemInfo>(req.Request(RequestTopic.GetSystemInfo, null)).PowerOnSeflTestProgress);
             }
         }
         finally

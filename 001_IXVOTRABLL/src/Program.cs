@@ -182,8 +182,8 @@ namespace IXVOTRA.BLL
                 Form oldForm = s_MainForm;
                 Action closeForm = () =>
                 {
-                oldForm.Close();
-                oldForm.Dispose();
+                    oldForm.Close();
+                    oldForm.Dispose();
                 };
                 if (oldForm.IsHandleCreated && oldForm.InvokeRequired) oldForm.Invoke(closeForm); else closeForm();
                 s_MainForm = null;

@@ -13,12 +13,9 @@ namespace IXVOTRA.BLL.NngService
     /// <summary>Publishes a live frame of ServiceManager.Controller every 300 ms on LivePubControllerLiveData.</summary>
     internal static class ControllerLivePublisher
     {
-        private static int s_Started;
-
-        /// <summary>Starts the loop once per process; it runs on a background thread.</summary>
+        /// <summary>Starts the loop on a background thread.</summary>
         internal static void Start()
         {
-            if (Interlocked.Exchange(ref s_Started, 1) == 1) return;
             new System.Threading.Thread(Run) { IsBackground = true, Name = "ControllerLiveData" }.Start();
         }
 

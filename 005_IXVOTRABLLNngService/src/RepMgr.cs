@@ -18,11 +18,10 @@ namespace IXVOTRA.BLL.NngService
         /// <summary>The current RS232 settings.</summary>
         public static NngRS232Info GetRS232() => s_RS232;
 
-        /// <summary>Listens on the in-process and tcp request addresses.</summary>
+        /// <summary>Listens on the tcp request address.</summary>
         internal static void Start()
         {
             s_Rep = new Rep();
-            s_Rep.RepListen(ConfigDefine.ControllerRepInprocURI, Handle);
             s_Rep.RepListen(ConfigDefine.ControllerRepTcpURI, Handle);
         }
 

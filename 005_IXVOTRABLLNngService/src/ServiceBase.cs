@@ -1,14 +1,11 @@
 namespace IXVOTRA.BLL.NngService
 {
-    /// <summary>An NNG service: set up, then listen; started at most once.</summary>
+    /// <summary>An NNG service: set up, then listen.</summary>
     public abstract class ServiceBase
     {
-        private int _Started;
-
-        /// <summary>Runs Initialize and then Listen; later calls do nothing.</summary>
+        /// <summary>Runs Initialize and then Listen.</summary>
         public void Start()
         {
-            if (Interlocked.Exchange(ref _Started, 1) == 1) return;
             Initialize();
             Listen();
         }

@@ -1,5 +1,4 @@
 // Stand-in for the outside library's units and unit conversion (Xmas12.Core).
-using Newtonsoft.Json;
 using Xmas12.Log;
 
 namespace Xmas12.Core;
@@ -24,8 +23,7 @@ public class Unit
     }
 }
 
-/// <summary>A pressure unit, defined by how many kPa one unit is. JSON carries it as its name.</summary>
-[JsonConverter(typeof(PressureUnitJsonConverter))]
+/// <summary>A pressure unit, defined by how many kPa one unit is.</summary>
 public class PressureUnit : Unit
 {
     public static readonly PressureUnit kPa = new PressureUnit(1, "kPa", 1);
@@ -53,14 +51,8 @@ public class PressureUnit : Unit
 
     public bool IsCustomized { get; set; }
 
-    /// <summary>Replaces the custom units known to FromId/FromName.</summary>
+    /// <summary>Replaces the registered custom units.</summary>
     public static void RegisterCustomUnits(PressureUnit[] units) => s_Custom = units?.Where(u => u != null).ToArray() ?? new PressureUnit[0];
-
-    /// <summary>The built-in or custom unit with this id, else null.</summary>
-    public static PressureUnit FromId(int id) => s_BuiltIn.Concat(s_Custom).FirstOrDefault(u => u.Id == id);
-
-    /// <summary>The built-in or custom unit with this name (exact case first), else null.</summary>
-    public static PressureUnit FromName(string name) => Find(s_BuiltIn.Concat(s_Custom).ToArray(), name);
 
     private static PressureUnit Find(PressureUnit[] units, string name) =>
         units.FirstOrDefault(u => u.Name == name) ?? units.FirstOrDefault(u => string.Equals(u.Name, name, StringComparison.OrdinalIgnoreCase));
@@ -68,21 +60,4 @@ public class PressureUnit : Unit
     public static double ConvertFromKPa(double value_kPa, PressureUnit to) => to == null ? double.NaN : value_kPa / to._kPaPerUnit;
 
     public static double ConverttoKPa(double value, PressureUnit from) => from == null ? double.NaN : value * from._kPaPerUnit;
-}
-
-internal sealed class PressureUnitJsonConverter : JsonConverter
-{
-    public override bool CanConvert(Type objectType) => typeof(PressureUnit).IsAssignableFrom(objectType);
-
-    public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue(((PressureUnit)value).Name);
-
-    public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
-    {
-        switch (reader.TokenType)
-        {
-            case JsonToken.String: return PressureUnit.FromName((string)reader.Value);
-            case JsonToken.Integer: return PressureUnit.FromId(System.Convert.ToInt32(reader.Value));
-            default: reader.Skip(); return null;
-        }
-    }
 }

@@ -287,12 +287,5 @@ namespace Xmas12.Message.NNG.Protocols
                 }
             }
         }
-
-        public TReply Request<TReply>(string topic, object model, int timeoutMs = 5000)
-        {
-            string reply = Request(topic, model, timeoutMs);
-            try { return reply == null ? default : JsonConvert.DeserializeObject<TReply>(reply); }
-            catch (Exception ex) { LogHelper.Error(ex); return default; }
-        }
     }
 }

@@ -42,20 +42,10 @@ namespace Xmas12.OS.Native
     }
 }
 
+// GasControllerMainForm imports this namespace and calls nothing of it; a type keeps the namespace in the assembly.
 namespace Xmas12.OS.Threading
 {
     public static class ThreadHelper
     {
-        /// <summary>Polls <paramref name="condition"/> until it holds or the timeout passes; returns whether it held.</summary>
-        public static bool SleepUntil(Func<bool> condition, int timeoutMs, int pollMs = 50)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (watch.ElapsedMilliseconds >= timeoutMs) return false;
-                Thread.Sleep(Math.Max(1, pollMs));
-            }
-            return true;
-        }
     }
 }

@@ -63,8 +63,6 @@ namespace IXVOTRA.ConfigCenter
             LogHelper.Info("Product {0} ({1})", s_Config.Product.ModelName, s_Config.Product.Category);
         }
 
-        public static ProductInfo GetProductInfo() => Current.Product;
-
         public static CommonBoardFeatureConfig GetCommonBoardFeatureConfig() => Current.CommonBoardFeature;
     }
 

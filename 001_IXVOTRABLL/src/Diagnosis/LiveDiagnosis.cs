@@ -8,10 +8,6 @@ namespace IXVOTRA.BLL.Diagnosis
     public static class LiveDiagnosis
     {
         public static ExceptionManager ExceptionMgr { get; } = new ExceptionManager();
-
-        public static void Raise(int errorCode, ExceptionLevel level, ExceptionLogLevel logLevel, params string[] prms) => ExceptionMgr.Raise(errorCode, level, logLevel, prms);
-
-        public static bool Clear(int errorCode) => ExceptionMgr.Clear(errorCode);
     }
 
     /// <summary>Active exceptions by error code; safe to use from any thread.</summary>

@@ -6,11 +6,8 @@ namespace IXVOTRA.Platform
     /// <summary>Sets up the machine box and powers the control board (here the simulated one).</summary>
     public static class PlatformManager
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Initialize()
         {
-            IsInitialized = true;
             LogHelper.Info("Platform initialized: {0}", Environment.MachineName);
         }
 
@@ -20,7 +17,6 @@ namespace IXVOTRA.Platform
         public static void Unitialize()
         {
             SimulatedBoard.Instance.PowerOff();
-            IsInitialized = false;
         }
     }
 }

@@ -9,7 +9,6 @@ namespace IXVOTRA.BLL.Test
     /// </summary>
     public class ExtendInterfaceTestForm : Form
     {
-        private readonly BaseController _Controller;
         private readonly ListBox lstInterfaces = new ListBox { Location = new Point(12, 12), Size = new Size(360, 100) };
         private readonly CheckBox chbDRV1 = new CheckBox { Text = "DRV1", Location = new Point(12, 124), AutoSize = true };
         private readonly CheckBox chbDRV2 = new CheckBox { Text = "DRV2", Location = new Point(120, 124), AutoSize = true };
@@ -17,7 +16,6 @@ namespace IXVOTRA.BLL.Test
 
         public ExtendInterfaceTestForm(BaseController controller)
         {
-            _Controller = controller;
             Text = "External Interfaces";
             ClientSize = new Size(384, 188);
             FormBorderStyle = FormBorderStyle.FixedDialog;
