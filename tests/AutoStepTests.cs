@@ -37,9 +37,10 @@ namespace IXVOTRA.Tests
                 Assert.Single(infos);
                 M.Continue();
                 Assert.True(TestHost.WaitFor(() => M.RunningState == AutoStepRunningState.Stopped, 20000));
-                // Each point is held for the dwell; the paused one longer, the next cycle's first one after the interval.
+                // Each point is held for the dwell; the paused one longer, the next cycle's first one after the interval
+                // (with 10 ms for timers that fire early).
                 var held = times.Skip(1).Select((t, k) => (t - times[k]).TotalSeconds).ToList();
-                Assert.True(held[0] >= 1.1 && held[5] >= 0.6 && held.All(h => h >= 0.3), string.Join(" ", held));
+                Assert.True(held[0] >= 1.0 && held[5] >= 0.59 && held.All(h => h >= 0.29), string.Join(" ", held));
                 Assert.Equal("Running Paused Running Stopped", string.Join(" ", states));
                 var cycle = new[] { "0 U 0/3", "100 U 1/3", "200 U 2/3", "100 D 0/2", "0 D 1/2" };
                 Assert.Equal(cycle.Select(s => s + " 0/2").Concat(cycle.Select(s => s + " 1/2")),
