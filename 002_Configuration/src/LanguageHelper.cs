@@ -37,19 +37,23 @@ namespace Configuration
             Application.Current.Dispatcher.Invoke(() => { 
                 var oldName = GetCurrentLanguageName(UserConfig.Instance.CurrentCulture);
                 bool oldIsCustom = UserConfig.Instance.IsCustomCulture;
-                var oldCultureInfo = oldIsCustom ? GetCurrentCustomCultureInfo(UserConfig.Instance.CurrentCulture) : GetCurrentCultureInfo(UserConfig.Instance.CurrentCulture);
+                // A culture missing from the configured list takes the fonts of the default culture.
+                var oldCultureInfo = (oldIsCustom ? GetCurrentCustomCultureInfo(UserConfig.Instance.CurrentCulture) : GetCurrentCultureInfo(UserConfig.Instance.CurrentCulture))
+                    ?? GetCurrentCultureInfo(SystemConfig.Instance.DefaultCulture);
 
-                UserConfig.Instance.CurrentCulture = language;
-                UserConfig.Instance.IsCustomCulture = isCustom;
-                UserConfig.Instance.Save();
-                SystemAPI.SetLanguage(language, false);
                 var name = GetCurrentLanguageName(language);
-                var cultureInfo = isCustom ? GetCurrentCustomCultureInfo(language) : GetCurrentCultureInfo(language);
+                var cultureInfo = (isCustom ? GetCurrentCustomCultureInfo(language) : GetCurrentCultureInfo(language))
+                    ?? GetCurrentCultureInfo(SystemConfig.Instance.DefaultCulture);
                 var resources = Application.Current.Resources;
                 var dict = Application.Current.Resources.MergedDictionaries.Where(x => x.Source != null)
                   .SingleOrDefault(x => Regex.Match(x.Source.OriginalString, oldName).Success);
                 if (dict == null)
                     throw new ApplicationException("Unable to find language in Application resources.");
+                // Saved only once the old dictionary is found, so a failed switch changes nothing.
+                UserConfig.Instance.CurrentCulture = language;
+                UserConfig.Instance.IsCustomCulture = isCustom;
+                UserConfig.Instance.Save();
+                SystemAPI.SetLanguage(language, false);
                 resources.MergedDictionaries.Remove(dict);
 
                 var fontCode = Application.Current.Resources.MergedDictionaries.Where(x => x.Source != null)

@@ -11,7 +11,8 @@ namespace Configuration
             {
                 for (int i = 0; i < values.Length; i++)
                 {
-                    if (bool.Parse(values[i].ToString()))
+                    // An unset or null value, which a binding passes while it starts, counts as false.
+                    if (bool.TryParse(values[i]?.ToString(), out bool value) && value)
                     {
                         return false;
                     }
