@@ -63,12 +63,26 @@ namespace IXVOTRA.Tests
         [Fact]
         public void MainFormGridFollowsTheLiquidBoard()
         {
-            Controller(true).SetControl(PressureType.Gauge, 30, PressureUnit.kPa);
+            var controller = Controller(true);
+            controller.SetControl(PressureType.Gauge, 30, PressureUnit.kPa);
+            DataTable table;
             using (var form = new MainForm())
             {
-                var table = (DataTable)Find<DataGridView>(form, "dgvData").DataSource;
+                table = (DataTable)Find<DataGridView>(form, "dgvData").DataSource;
                 Assert.True(WaitFor(() => Row(table, "Target") == "30"));
             }
+            // The closed form's timer stops with it.
+            controller.SetControl(PressureType.Gauge, 40, PressureUnit.kPa);
+            Thread.Sleep(1500);
+            Assert.Equal("30", Row(table, "Target"));
+        }
+
+        [Fact]
+        public void ATickAfterTheLiquidFormIsDisposedIsIgnored()
+        {
+            var form = new IXVOTRA.BLL.Liquid.LiquidControllerMainForm((LiquidController)Controller(true));
+            form.Dispose();
+            typeof(IXVOTRA.BLL.Liquid.LiquidControllerMainForm).GetMethod("UpdatingTask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null });
         }
 
         [Theory]

@@ -6,6 +6,8 @@ namespace IXVOTRA.BLL
 
         protected override void Dispose(bool disposing)
         {
+            _UpdatingTimer?.Dispose();
+            _UpdatingTimer = null;
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -12,10 +12,9 @@ namespace IXVOTRA.BLL
 
         private Task _InitializingTask = null;
         /// <summary>
-        /// Static, so it is shared by all instances. Only the first form to initialize creates it,
-        /// and its ticks stay bound to that form's grid.
+        /// Each form has its own timer, which disposing the form stops and clears.
         /// </summary>
-        private static System.Threading.Timer _UpdatingTimer;
+        private System.Threading.Timer _UpdatingTimer;
 
         public MainForm()
         {
@@ -60,9 +59,9 @@ namespace IXVOTRA.BLL
 
         private void InitializeProc()
         {
-            Task.Delay(1000);
+            Task.Delay(1000).Wait();
 
-            if (_UpdatingTimer == null)
+            if (_UpdatingTimer == null && !this.IsDisposed)
             {
                 // First tick after 1 s, then every 330 ms, about three times a second.
                 _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, 1000, 330);
@@ -71,7 +70,8 @@ namespace IXVOTRA.BLL
 
         private void UpdatingTask(object state)
         {
-            UpdatingData();
+            // Invoke throws when the form closes between the handle check and the call.
+            try { UpdatingData(); } catch (InvalidOperationException) { }
         }
 
         private void UpdatingData()

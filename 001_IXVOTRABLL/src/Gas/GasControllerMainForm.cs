@@ -30,10 +30,9 @@ namespace IXVOTRA.BLL.Gas
     {
         #region Fields
         /// <summary>
-        /// Static, so every instance of this form shares one timer, and disposing any instance
-        /// stops and clears it. Its callback is bound to the instance that created it.
+        /// Each form has its own timer, and disposing the form stops and clears it.
         /// </summary>
-        private static System.Threading.Timer _UpdatingTimer;
+        private System.Threading.Timer _UpdatingTimer;
         /// <summary>
         /// Created and started only on the first check of "Update data"; later checks only restart
         /// the timer.
@@ -87,8 +86,8 @@ namespace IXVOTRA.BLL.Gas
                 }
 
                 // On the first check the timer does not exist yet, so this does nothing, and
-                // InitializeProc creates it already running. Later checks restart it with a 1000
-                // ms delay and a 330 ms period.
+                // InitializeProc creates it, running if updating is still on. Later checks restart
+                // it with a 1000 ms delay and a 330 ms period.
                 _UpdatingTimer?.Change(1000, 330);
             }
             else
@@ -147,16 +146,17 @@ namespace IXVOTRA.BLL.Gas
         {
             // Runs on a pool thread, so this one-second wait does not block the UI.
             Task.Delay(1000).Wait();
-            if (null == _UpdatingTimer)
+            if (null == _UpdatingTimer && !this.IsDisposed)
             {
-                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, 1000, 330);
+                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, this.IsUpdateData ? 1000 : -1, 330);
             }
         }
 
         /// <summary>
         /// Timer callback on a pool thread. It uses the synchronous Invoke so grid updates happen
-        /// on the UI thread. An ObjectDisposedException is swallowed when the form closes between
-        /// the IsDisposed check and the Invoke. Once the grid is disposed, the timer is stopped.
+        /// on the UI thread. An InvalidOperationException (ObjectDisposedException among them) is
+        /// swallowed when the form closes between the IsDisposed check and the Invoke. Once the
+        /// grid is disposed, the timer is stopped.
         /// </summary>
         private void UpdatingTask(object state)
         {
@@ -168,7 +168,7 @@ namespace IXVOTRA.BLL.Gas
                     {
                         dgvData.Invoke(new System.Action(UpdatingData));
                     }
-                    catch(ObjectDisposedException) { }
+                    catch(InvalidOperationException) { }
                 }
                 else
                 {
@@ -319,8 +319,8 @@ namespace IXVOTRA.BLL.Gas
         private System.ComponentModel.IContainer components = null;
 
         /// <summary>
-        /// Stops the timer before disposing it, and nulls the field so a later form's
-        /// InitializeProc creates a fresh one.
+        /// Stops the timer before disposing it, and nulls the field so a late tick finds no
+        /// timer.
         /// </summary>
         protected override void Dispose(bool disposing)
         {

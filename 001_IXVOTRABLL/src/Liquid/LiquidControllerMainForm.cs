@@ -34,10 +34,10 @@ namespace IXVOTRA.BLL.Liquid
 
         }
         /// <summary>
-        /// This timer is static, so one timer serves every instance of this form. It is created
-        /// only once, and disposing any instance stops it and clears it.
+        /// Each form has its own timer. It is created only once, and disposing the form stops it
+        /// and clears it.
         /// </summary>
-        private static System.Threading.Timer _UpdatingTimer;
+        private System.Threading.Timer _UpdatingTimer;
 
         public LiquidController LiquidController { get; private set; }
         public bool IsUpdateData { get; private set; }
@@ -123,16 +123,17 @@ namespace IXVOTRA.BLL.Liquid
         }
 
         /// <summary>
-        /// Creates the shared timer only if none exists. Its first tick comes after 1000 ms and
-        /// then every 300 ms.
+        /// After a one-second wait, creates the timer only if none exists and the form is still
+        /// open. Its first tick comes after 1000 ms and then every 300 ms; it starts halted when
+        /// updates were turned off during the wait.
         /// </summary>
         private void InitializeProc()
         {
-            Task.Delay(1000);
+            Task.Delay(1000).Wait();
 
-            if (_UpdatingTimer == null)
+            if (_UpdatingTimer == null && !this.IsDisposed)
             {
-                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, interval, 300);
+                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, this.IsUpdateData ? interval : -1, 300);
             }
         }
 
@@ -153,11 +154,12 @@ namespace IXVOTRA.BLL.Liquid
                     try
                     {
                         // Invoke blocks until the UI thread has run the update.
-                        // ObjectDisposedException is ignored for the case where the form closes
-                        // between the IsDisposed check and this call.
+                        // InvalidOperationException, ObjectDisposedException among them, is
+                        // ignored for the case where the form closes between the IsDisposed
+                        // check and this call.
                         this.dgvData.Invoke(UpdatingData);
                     }
-                    catch (ObjectDisposedException) { }
+                    catch (InvalidOperationException) { }
                 }
                 else //直接更新
                 {
@@ -167,7 +169,7 @@ namespace IXVOTRA.BLL.Liquid
             else
             {
                 // Once the grid is gone, stops further ticks instead of retrying.
-                _UpdatingTimer.Change(-1, -1);
+                _UpdatingTimer?.Change(-1, -1);
             }
             #endregion
         }
@@ -292,8 +294,8 @@ namespace IXVOTRA.BLL.Liquid
         #endregion
 
         /// <summary>
-        /// Stops and clears the static timer before disposal, so no tick reaches a disposed grid
-        /// and the next form instance creates a fresh timer.
+        /// Stops and clears the timer before disposal, so no further tick reaches a disposed
+        /// grid.
         /// </summary>
         protected override void Dispose(bool disposing)
         {

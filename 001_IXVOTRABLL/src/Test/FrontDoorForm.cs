@@ -38,22 +38,27 @@ namespace IXVOTRA.BLL.Test
                 }
 
                 // Text boxes may only be touched from the UI thread that created them, so each
-                // refresh is marshalled over and waits until it has run.
-                this.Invoke(new Action(() =>
+                // refresh is marshalled over and waits until it has run. A form closed meanwhile
+                // ends the loop.
+                try
                 {
-                    this.txtOpenWaitingSecond.Text = FrontDoorManager.Instance.OpenWaitingSeconds.ToString();
-                    this.txtIsOpen.Text = FrontDoorManager.Instance.IsFrontDoorOpened.ToString();
-                    this.txtStage.Text = FrontDoorManager.Instance.ExecuteStage.ToString();
-                    this.txtProgress.Text = FrontDoorManager.Instance.Progress.ToString();
-                    this.txtIsCheckOpen.Text = MfrConfigManager.GetCommonBoardFeatureConfig().CheckFrontDoorEnable.ToString();
-                }));
+                    this.Invoke(new Action(() =>
+                    {
+                        this.txtOpenWaitingSecond.Text = FrontDoorManager.Instance.OpenWaitingSeconds.ToString();
+                        this.txtIsOpen.Text = FrontDoorManager.Instance.IsFrontDoorOpened.ToString();
+                        this.txtStage.Text = FrontDoorManager.Instance.ExecuteStage.ToString();
+                        this.txtProgress.Text = FrontDoorManager.Instance.Progress.ToString();
+                        this.txtIsCheckOpen.Text = MfrConfigManager.GetCommonBoardFeatureConfig().CheckFrontDoorEnable.ToString();
+                    }));
+                }
+                catch (InvalidOperationException) { break; }
 
                 // This 500 ms pause gives the twice-a-second refresh.
                 Thread.Sleep(500);
             }
 
-            // The loop disposes and clears the source itself after cancellation, which is why the
-            // close handler calls Cancel through a null-conditional.
+            // The loop disposes and clears the source itself after cancellation or once the form
+            // is gone, which is why the close handler calls Cancel through a null-conditional.
             tokenSource.Dispose();
             tokenSource = null;
         }
