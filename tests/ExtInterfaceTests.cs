@@ -71,6 +71,10 @@ namespace IXVOTRA.Tests
                 Assert.Equal(3, SimulatedBoard.Instance.Read().DigitalOutputs);
                 liquid.ReciprocationExtValveTurnOff();
                 Assert.Equal(0, SimulatedBoard.Instance.Read().DigitalOutputs);
+                Service.DRV1.RunningMode.Mode = ExtendInterfaceRunningMode.None;
+                Assert.True(liquid.ReciprocationExtValveTurnOn());
+                Assert.Equal(2, SimulatedBoard.Instance.Read().DigitalOutputs);
+                liquid.ReciprocationExtValveTurnOff();
             }
             finally { Service.DRV1.RunningMode.Mode = Service.DRV2.RunningMode.Mode = ExtendInterfaceRunningMode.None; }
         }

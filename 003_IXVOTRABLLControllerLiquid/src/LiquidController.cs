@@ -174,17 +174,18 @@ namespace IXVOTRA.BLL.Controller.Liquid {
         }
 
         /// <summary>
-        /// DRV2 is tried only after DRV1 switched on. Returns false when DRV1 is not in
-        /// reciprocation mode or refuses. If DRV2 is not in that mode, DRV1's result is returned.
+        /// When DRV1 is in reciprocation mode, DRV2 is tried only after DRV1 switched on. Returns
+        /// false when DRV1 refuses or neither output is in that mode. If DRV2 is not in that mode,
+        /// DRV1's result is returned.
         /// </summary>
         internal bool ReciprocationExtValveTurnOn() {
             bool s = false;
             if (ExtendInterfaceService.Instance?.DRV1 is DOInterface d1
                 && d1.RunningMode?.Mode == ExtendInterfaceRunningMode.PressureReciprocationControl) {
                 s = d1.SetStatus(true);
-            }
-            if (s == false) {
-                return s;
+                if (s == false) {
+                    return s;
+                }
             }
             if (ExtendInterfaceService.Instance?.DRV2 is DOInterface d2
                 && d2.RunningMode?.Mode == ExtendInterfaceRunningMode.PressureReciprocationControl) {
@@ -282,7 +283,8 @@ namespace IXVOTRA.BLL.Controller.Liquid {
 
         private void CheckPowerOnDiagnosisTimeout(object stateInfo) {
             ManualResetEvent msStopEvent = stateInfo as ManualResetEvent;
-            msStopEvent?.Set();
+            // The check may have ended and closed the event just before this tick.
+            try { msStopEvent?.Set(); } catch (ObjectDisposedException) { }
         }
 
         #region Reciprocation control
