@@ -136,8 +136,9 @@ namespace IXVOTRA.UI.Views
             // Each row's Tag is bound to its RangeError item, so the tapped row yields its own
             // entry.
             RangeError rangeError = (RangeError)(sender as Grid).Tag;
-            // No key tone is played for a row selection, unlike the tap on the whole control.
-            if (SelectErrorChangedCommand.CanExecute(rangeError))
+            // No key tone is played for a row selection, unlike the tap on the whole control. A
+            // tap does nothing without a command.
+            if (SelectErrorChangedCommand?.CanExecute(rangeError) == true)
             {
                 SelectErrorChangedCommand.Execute(rangeError);
             }
