@@ -17,7 +17,7 @@ namespace IXVOTRA.BLL.NngService
         /// <summary>Gives the current system info (self-test progress) on each call.</summary>
         public static Func<SystemInfo> GetSystemInfo { get; private set; }
 
-        /// <summary>Guards GPIBDeviceList while it is published.</summary>
+        /// <summary>Guards GPIBDeviceList while it is published or changed.</summary>
         public static object Lockobj { get; } = new object();
 
         public static List<UsbGPIBDevice> GPIBDeviceList { get; } = new List<UsbGPIBDevice>();

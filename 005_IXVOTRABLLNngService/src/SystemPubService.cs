@@ -169,7 +169,7 @@ namespace IXVOTRA.BLL.NngService
         /// <summary>
         /// Without a Bluetooth radio, an NngBluetooth with default values is still published.
         /// </summary>
-        internal async static void SystemPubBluetooth()
+        internal static void SystemPubBluetooth()
         {
             var para = new NngBluetooth();
 
@@ -634,7 +634,7 @@ namespace IXVOTRA.BLL.NngService
             });
             if (index != -1)
             {
-                ServiceManager.GPIBDeviceList.RemoveAt(index);
+                lock (ServiceManager.Lockobj) { ServiceManager.GPIBDeviceList.RemoveAt(index); }
             }
 
         }
@@ -647,7 +647,7 @@ namespace IXVOTRA.BLL.NngService
 
             if (device != null)
             {
-                ServiceManager.GPIBDeviceList.Add(device);
+                lock (ServiceManager.Lockobj) { ServiceManager.GPIBDeviceList.Add(device); }
             }
         }
 
