@@ -1,3 +1,5 @@
+using System.Reflection;
+using IXVOTRA.BLL;
 using IXVOTRA.BLL.App.Steps.Auto;
 using IXVOTRA.BLL.Controller.Calculator;
 using IXVOTRA.BLL.NngService.ConfigHelper;
@@ -75,11 +77,12 @@ namespace IXVOTRA.Tests
         {
             var controller = TestHost.Controller(true);
             var saved = M.Option;
+            Form main = Program.MainForm;
+            TestHost.WaitFor(() => main.IsHandleCreated, 3000);
+            var open = main.GetType().GetMethod("btnAutoStepTest_Click", BindingFlags.NonPublic | BindingFlags.Instance);
+            main.BeginInvoke(new Action(() => open.Invoke(main, new object[] { null, EventArgs.Empty })));
             AutoStepTestForm form = null;
-            var ui = new Thread(() => { form = new AutoStepTestForm(controller); Application.Run(form); });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(TestHost.WaitFor(() => form != null && form.IsHandleCreated && form.Visible));
+            Assert.True(TestHost.WaitFor(() => (form = Application.OpenForms.OfType<AutoStepTestForm>().FirstOrDefault())?.IsHandleCreated == true && form.Visible));
             string Show() => (string)form.Invoke(new Func<string>(() =>
                 $"{form.Controls["btnStart"].Text}|{(form.Controls["btnPause"].Visible ? form.Controls["btnPause"].Text : "-")}|{form.Controls["lblInfo"].Text}"));
             void Click(string name) => form.Invoke(new Action(() => ((Button)form.Controls[name]).PerformClick()));
@@ -103,7 +106,7 @@ namespace IXVOTRA.Tests
             finally
             {
                 form.Invoke(new Action(form.Close));
-                ui.Join(5000);
+                TestHost.WaitFor(() => form.IsDisposed, 5000);
                 M.SetOption(saved);
                 controller.SetMeasure();
             }

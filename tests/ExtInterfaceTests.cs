@@ -86,8 +86,7 @@ namespace IXVOTRA.Tests
             Form main = Program.MainForm;
             TestHost.WaitFor(() => main.IsHandleCreated, 3000);
             var click = main.GetType().GetMethod("btnExternalInterfaces_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-            var thread = new Thread(() => click.Invoke(main, new object[] { null, EventArgs.Empty })) { IsBackground = true };
-            thread.Start();
+            main.BeginInvoke(new Action(() => click.Invoke(main, new object[] { null, EventArgs.Empty })));
             ExtendInterfaceTestForm dlg = null;
             try
             {
@@ -102,7 +101,7 @@ namespace IXVOTRA.Tests
                 dlg.Invoke(new Action(() => box.Checked = false));
                 Assert.False(Service.DRV1.IsOn);
                 dlg.BeginInvoke(new Action(dlg.Close));
-                Assert.True(thread.Join(10000) && !Service.IsSuspended);
+                Assert.True(TestHost.WaitFor(() => dlg.IsDisposed && !Service.IsSuspended, 10000));
             }
             finally { Service.Resume(); Service.DRV1.Switch(false); }
         }
