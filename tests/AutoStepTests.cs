@@ -1,5 +1,3 @@
-using System.Reflection;
-using IXVOTRA.BLL;
 using IXVOTRA.BLL.App.Steps.Auto;
 using IXVOTRA.BLL.Controller.Calculator;
 using IXVOTRA.BLL.NngService.ConfigHelper;
@@ -77,12 +75,8 @@ namespace IXVOTRA.Tests
         {
             var controller = TestHost.Controller(true);
             var saved = M.Option;
-            Form main = Program.MainForm;
-            TestHost.WaitFor(() => main.IsHandleCreated, 3000);
-            var open = main.GetType().GetMethod("btnAutoStepTest_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-            main.BeginInvoke(new Action(() => open.Invoke(main, new object[] { null, EventArgs.Empty })));
-            AutoStepTestForm form = null;
-            Assert.True(TestHost.WaitFor(() => (form = Application.OpenForms.OfType<AutoStepTestForm>().FirstOrDefault())?.IsHandleCreated == true && form.Visible));
+            var form = TestHost.OpenFromMainForm<AutoStepTestForm>("btnAutoStepTest_Click");
+            Assert.True(TestHost.WaitFor(() => form.Visible));
             string Show() => (string)form.Invoke(new Func<string>(() =>
                 $"{form.Controls["btnStart"].Text}|{(form.Controls["btnPause"].Visible ? form.Controls["btnPause"].Text : "-")}|{form.Controls["lblInfo"].Text}"));
             void Click(string name) => form.Invoke(new Action(() => ((Button)form.Controls[name]).PerformClick()));

@@ -1,4 +1,3 @@
-using System.Reflection;
 using IXVOTRA.BLL;
 using IXVOTRA.BLL.Controller.Liquid;
 using IXVOTRA.BLL.ExtInterface;
@@ -83,14 +82,9 @@ namespace IXVOTRA.Tests
         public void TheMainFormsDialogSwitchesTheOutputsWhileSuspendedAndResumesOnClose()
         {
             TestHost.Controller(true);
-            Form main = Program.MainForm;
-            TestHost.WaitFor(() => main.IsHandleCreated, 3000);
-            var click = main.GetType().GetMethod("btnExternalInterfaces_Click", BindingFlags.NonPublic | BindingFlags.Instance);
-            main.BeginInvoke(new Action(() => click.Invoke(main, new object[] { null, EventArgs.Empty })));
-            ExtendInterfaceTestForm dlg = null;
             try
             {
-                Assert.True(TestHost.WaitFor(() => (dlg = Application.OpenForms.OfType<ExtendInterfaceTestForm>().FirstOrDefault())?.IsHandleCreated == true));
+                var dlg = TestHost.OpenFromMainForm<ExtendInterfaceTestForm>("btnExternalInterfaces_Click");
                 Assert.True(Service.IsSuspended);
                 var text = (string)dlg.Invoke(new Func<string>(() => string.Join(",", dlg.Controls.OfType<ListBox>().Single().Items.Cast<object>())));
                 Assert.Contains("ZeroReturnerInterface: running", text);

@@ -160,17 +160,14 @@ namespace IXVOTRA.Tests
         {
             var controller = Controller(true);
             var door = FrontDoorManager.Instance;
-            // Opened from the main form, so it runs on that form's thread as in the program.
-            Click(ShownMainForm(), "btnFrontDoorInfo");
-            FrontDoorForm form = null;
-            Assert.True(WaitFor(() => (form = Application.OpenForms.OfType<FrontDoorForm>().FirstOrDefault()) != null));
+            var form = OpenFromMainForm<FrontDoorForm>("btnFrontDoorInfo_Click");
             try
             {
                 controller.SetControl(PressureType.Gauge, 200, PressureUnit.kPa);
                 Assert.True(WaitFor(() => Board.Read().Pressure_kPa > 100));
                 Board.Write(s => s.IsDoorOpen = true);
                 Assert.True(WaitFor(() => door.ExecuteStage == FrontDoorExecuteStage.OpenedWaiting));
-                Assert.True(WaitFor(() => form.IsHandleCreated && Find<TextBox>(form, "txtIsOpen").Text == "True"));
+                Assert.True(WaitFor(() => Find<TextBox>(form, "txtIsOpen").Text == "True"));
                 door.BreakOpenedWaiting();
                 Assert.True(WaitFor(() => door.ExecuteStage == FrontDoorExecuteStage.Finished, 30000));
                 Assert.Equal(100, door.Progress);

@@ -1,3 +1,4 @@
+using System.Reflection;
 using IXVOTRA.BLL;
 using IXVOTRA.BLL.Controller;
 using IXVOTRA.BLL.Controller.Liquid;
@@ -34,6 +35,21 @@ namespace IXVOTRA.Tests
                 Program.Controller.SetMeasure();
                 return Program.Controller;
             }
+        }
+
+        /// <summary>
+        /// Runs a button handler of the main form on that form's thread, as a click does, and
+        /// returns the window it opens once its handle exists.
+        /// </summary>
+        public static T OpenFromMainForm<T>(string handler) where T : Form
+        {
+            Form main = Program.MainForm;
+            WaitFor(() => main.IsHandleCreated, 3000);
+            var click = main.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance);
+            main.BeginInvoke(new Action(() => click.Invoke(main, new object[] { null, EventArgs.Empty })));
+            T form = null;
+            Assert.True(WaitFor(() => (form = Application.OpenForms.OfType<T>().FirstOrDefault())?.IsHandleCreated == true));
+            return form;
         }
 
         /// <summary>Waits until the condition holds; false after the timeout.</summary>
