@@ -169,7 +169,7 @@ public class NngTests
     public void TheBuiltProgramPublishesOnItsTcpAddressAndExitsOnRequest()
     {
         int port = int.Parse(Environment.GetEnvironmentVariable("IXVOTRA_TEST_PORT") ?? "5760") + 30;
-        string dir = Path.Combine(Path.GetDirectoryName(typeof(NngTests).Assembly.Location), "../../../../001_IXVOTRABLL/bin/Release/net48");
+        string dir = Path.Combine(Path.GetDirectoryName(typeof(NngTests).Assembly.Location), "../../../../IXVOTRA.BLL/bin/Release/net48");
         var start = new ProcessStartInfo("mono", "IXVOTRA.BLL.exe") { WorkingDirectory = dir, UseShellExecute = false };
         start.EnvironmentVariables["IXVOTRA_PORT"] = port.ToString();
         start.EnvironmentVariables["XMAS12_EXIT_PORT"] = (port + 5).ToString();
