@@ -188,15 +188,13 @@ namespace Configuration
         {
             if (SystemConfig.Instance.Cultures.Count == 1)
                 languageName = "en";
-            var info = SystemConfig.Instance.Cultures.Where(o => string.Equals(o.SystemCode, languageName)).FirstOrDefault();
-            return info;
+            return SystemConfig.Instance.Cultures.Where(o => string.Equals(o.SystemCode, languageName)).FirstOrDefault();
         }
         public static ExCultureInfo GetCurrentCustomCultureInfo(string languageName)
         {
             if (UserConfig.Instance.ExCultureInfos.Count == 1)
                 languageName = "en";
-            var info = UserConfig.Instance.ExCultureInfos.Where(o => string.Equals(o.SystemCode, languageName)).FirstOrDefault();
-            return info;
+            return UserConfig.Instance.ExCultureInfos.Where(o => string.Equals(o.SystemCode, languageName)).FirstOrDefault();
         }
         /// <summary>
         /// 多语言组合

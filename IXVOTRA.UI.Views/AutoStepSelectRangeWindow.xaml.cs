@@ -82,8 +82,7 @@ namespace IXVOTRA.UI.Views
         {
             // Enum.Parse here is case-sensitive and throws ArgumentException for a name not in
             // RangeSelectionMode. A numeric string is also accepted.
-            RangeSelectionMode currentRangeMode = ((RangeSelectionMode)System.Enum.Parse(typeof(RangeSelectionMode), strMode));
-            CurrentRangeSelectionMode = currentRangeMode;
+            CurrentRangeSelectionMode = (RangeSelectionMode)System.Enum.Parse(typeof(RangeSelectionMode), strMode);
         }
     }
 }

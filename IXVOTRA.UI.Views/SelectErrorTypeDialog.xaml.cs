@@ -61,8 +61,8 @@ namespace IXVOTRA.UI.Views
 
             // Range entry starts at 0 to 100 in kPa. The keyboard runs modally, and this dialog
             // then closes with true whatever the keyboard returned.
-            int nUnitId = ((Unit)PressureUnit.kPa).Id;
-            string strUnitName = ((Unit)PressureUnit.kPa).Name;
+            int nUnitId = PressureUnit.kPa.Id;
+            string strUnitName = PressureUnit.kPa.Name;
             ErrorRangeKeyboard keyboardWindow = new ErrorRangeKeyboard(languageResource["InstrumentRange"], keyboardUnitRange, nUnitId, strUnitName, true, -1, IsAbsError);
             keyboardWindow.ShowDialog();
             CloseWindow(true);

@@ -177,7 +177,7 @@ namespace IXVOTRA.UI.ViewModels
                         // failure dialog.
                         if (LiveData.ControlExecutinngProgress == 100)
                         {
-                            var info = IXVOTRA.NngClient.API.ControllerAPI.GetNngProcessDiagnosticMessages((byte)_DiagnoseType);
+                            ControllerAPI.GetNngProcessDiagnosticMessages((byte)_DiagnoseType);
                             content = lr["DiagnoseSuccessTip"];
                             // For the accumulator test, the sensor pressure is appended to the
                             // success text. If no reading is present, only the success tip is
@@ -196,7 +196,7 @@ namespace IXVOTRA.UI.ViewModels
                         }
                         else if (LiveData.ControlExecutinngProgress > 100)
                         {
-                            content = IXVOTRA.NngClient.API.ControllerAPI.GetNngProcessDiagnosticMessages((byte)_DiagnoseType).DiagnosticMessage;
+                            content = ControllerAPI.GetNngProcessDiagnosticMessages((byte)_DiagnoseType).DiagnosticMessage;
                             isresult = false;
                         }
                         IsInProgress = false;
