@@ -27,7 +27,7 @@ namespace IXVOTRA.BLL
         /// Manual-reset, so once a disconnect sets it, it stays signaled. The watcher then keeps
         /// retrying every interval until a check succeeds and resets it.
         /// </summary>
-        private static ManualResetEvent s_CtrolBoardReconnectionEvent = new ManualResetEvent(false);
+        private static ManualResetEvent s_ControlBoardReconnectionEvent = new ManualResetEvent(false);
         /// <summary>
         /// Never set in this class, so each wait on it acts as a plain sleep of the given interval
         /// between checks.
@@ -85,13 +85,13 @@ namespace IXVOTRA.BLL
             // If the loaded controller is not yet connected, signal at start so the first loop
             // pass checks at once instead of waiting for a status event.
             if (Program.Controller != null && Program.Controller.Board.ConnectionStatus < BoardConnectionStatus.Connected)
-                s_CtrolBoardReconnectionEvent.Set();
+                s_ControlBoardReconnectionEvent.Set();
 
             Task task = new Task(() =>
             {
                 while (true)
                 {
-                    s_CtrolBoardReconnectionEvent.WaitOne();
+                    s_ControlBoardReconnectionEvent.WaitOne();
 
                     XVersion deviceVersion;
                     string serialNumber;
@@ -113,7 +113,7 @@ namespace IXVOTRA.BLL
                         }
                         // Reset only after a successful check. On failure the event stays set and
                         // the loop retries after the interval.
-                        s_CtrolBoardReconnectionEvent.Reset();
+                        s_ControlBoardReconnectionEvent.Reset();
                     }
 
                     s_StatusWatcherIntervalEvent.WaitOne(intervalMilliseconds);
@@ -133,7 +133,7 @@ namespace IXVOTRA.BLL
             // Only an error disconnect wakes the watcher; other status changes leave it waiting.
             if (status == BoardConnectionStatus.DisconnectedWithError)
             {
-                s_CtrolBoardReconnectionEvent.Set();
+                s_ControlBoardReconnectionEvent.Set();
             }
         }
     }

@@ -153,7 +153,7 @@ namespace IXVOTRA.BLL
                 ServiceManager.InitializeNngService();
 
                 //开机自检
-                if (isFirstInitialization) PowerOnSeflTest.Start(controller);
+                if (isFirstInitialization) PowerOnSelfTest.Start(controller);
 
                 // 初始化前开门管理器
                 FrontDoorManager.Instance.Initialize(controller);
@@ -258,7 +258,7 @@ namespace IXVOTRA.BLL
             }
             s_Controller = null;
 
-            PlatformManager.Unitialize();
+            PlatformManager.UnInitialize();
             ExtendInterfaceService.Instance.Stop();
         }
 
@@ -276,7 +276,7 @@ namespace IXVOTRA.BLL
         {
             SystemInfo systemInfo = new SystemInfo();
 
-            systemInfo.PowerOnSeflTestProgress = PowerOnSeflTest.Progress;
+            systemInfo.PowerOnSeflTestProgress = PowerOnSelfTest.Progress;
 
             return systemInfo;
         }

@@ -128,7 +128,7 @@ namespace IXVOTRA.Tests
         public void ConversionShiftsRoundsClampsAndFiltersThePoints()
         {
             TestHost.Controller(true);
-            var range = new SetpointRangeCalculator.SetpointRangeInfo { LrvWithoutSetpointLimit = 0, Lrv = 20, UrvWithouSetpointLimit = 1000, Urv = 900 };
+            var range = new SetpointRangeCalculator.SetpointRangeInfo { LrvWithoutSetpointLimit = 0, Lrv = 20, UrvWithoutSetpointLimit = 1000, Urv = 900 };
             var config = new AutoStepConfig { StepMode = StepMode.Custom, RangeLower_kPa = -100, RangeUpper_kPa = 1000, CustomPoints_kPa = new List<double> { 2000, -90, 0, 50.12345, 400 } };
             var o = AutoStepConfigHelper.ConvertAutoStepOption(config, range);
             Assert.IsType<CustomAutoStepOption>(o);

@@ -127,7 +127,7 @@ public class NngTests
         Func<Func<LiveData, bool>, bool> seen = match => TestHost.WaitFor(() => last != null && match(last));
         var board = SimulatedBoard.Instance;
         byte motor = (byte)ControllerProcessTestType.MotorBackOutTest;
-        var progress = typeof(PowerOnSeflTest).GetField("_Progress", BindingFlags.NonPublic | BindingFlags.Static);
+        var progress = typeof(PowerOnSelfTest).GetField("_Progress", BindingFlags.NonPublic | BindingFlags.Static);
         int was = (int)progress.GetValue(null);
         var req = new Req();
         try

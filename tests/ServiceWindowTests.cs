@@ -140,7 +140,7 @@ namespace IXVOTRA.Tests
             var controller = (LiquidController)Controller(true);
             controller.LiquidBoard.UpdateAccumulatorInfo(0, DateTime.MinValue);
             Board.Write(s => s.Accumulator_kPa = 2000);
-            var run = Task.Run(() => PowerOnSeflTest.Start(controller));
+            var run = Task.Run(() => PowerOnSelfTest.Start(controller));
             Assert.True(WaitFor(() => XEnvironment.SystemStatus == SystemStatus.SelfTesting && Program.GetSystemInfo().PowerOnSeflTestProgress > 0));
             Assert.True(run.Wait(20000));
             Assert.Equal(SystemStatus.Ok, XEnvironment.SystemStatus);

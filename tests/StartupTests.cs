@@ -18,7 +18,7 @@ namespace IXVOTRA.Tests
             Assert.IsType<LiquidController>(liquid);
             Assert.IsType<LiquidControllerMainForm>(Program.MainForm);
             Assert.Contains("IXVOTRA-HPL", liquid.FirmwareVersion.Category);
-            Assert.Equal(100, PowerOnSeflTest.Progress);
+            Assert.Equal(100, PowerOnSelfTest.Progress);
             Assert.Equal(SystemStatus.Ok, XEnvironment.SystemStatus);
 
             for (int i = 0; i < 3; i++) { TestHost.Controller(false); TestHost.Controller(true); }

@@ -36,7 +36,7 @@ namespace IXVOTRA.ConfigCenter
 
         public static PersonalizationConfig GetPersonalizationConfig() => Current.Personalization;
 
-        public static WLANConfig GetWALNConfig() => Current.WLAN;
+        public static WLANConfig GetWLANConfig() => Current.WLAN;
 
         public static List<ModuleFilterConfig> GetModuleFilterConfig() => Current.ModuleFilters;
 

@@ -37,7 +37,7 @@ namespace IXVOTRA.BLL.Controller
         public ControlOption ControlOption { get; protected set; } = new ControlOption();
         public PressureFunctionalItem SelectedControllingFuncItem => Board.ControllingFunctionItem;
         public PressureFunctionalItem ATMRefFuncItem { get; protected set; }
-        protected ICollection<PressureFunctionalItem> _ControlableFuncItems = new List<PressureFunctionalItem>();
+        protected ICollection<PressureFunctionalItem> _ControllableFuncItems = new List<PressureFunctionalItem>();
         public Statistics Statistics { get; } = new Statistics();
         /// <summary>The last target, in PressureUnit.</summary>
         public double TargetPressure { get; protected set; }
@@ -154,7 +154,7 @@ namespace IXVOTRA.BLL.Controller.Calculator
             public double Lrv { get; set; }
             public double Urv { get; set; }
             public double LrvWithoutSetpointLimit { get; set; }
-            public double UrvWithouSetpointLimit { get; set; }
+            public double UrvWithoutSetpointLimit { get; set; }
         }
 
         public static SetpointRangeInfo Calculate(PressureFunctionalItem item, ControlOption option, PressureUnit unit)
@@ -163,7 +163,7 @@ namespace IXVOTRA.BLL.Controller.Calculator
             return new SetpointRangeInfo
             {
                 LrvWithoutSetpointLimit = PressureUnit.ConvertFromKPa(lrv, unit),
-                UrvWithouSetpointLimit = PressureUnit.ConvertFromKPa(urv, unit),
+                UrvWithoutSetpointLimit = PressureUnit.ConvertFromKPa(urv, unit),
                 Lrv = PressureUnit.ConvertFromKPa(Math.Max(lrv, option.SetpointLowerLimit_kPa ?? lrv), unit),
                 Urv = PressureUnit.ConvertFromKPa(Math.Min(urv, option.SetpointUpperLimit_kPa ?? urv), unit),
             };

@@ -36,7 +36,7 @@ namespace IXVOTRA.BLL.Gas
         public const string Item_DO1 = "DO1";
         public const string Item_DO2 = "DO2";
         public const string Item_DI = "DI";
-        public const string Item_FrontDoorOpendStatus = "FrontDoor";
+        public const string Item_FrontDoorOpenedStatus = "FrontDoor";
         public const string Item_SwitchStatusByte = "SwitchStatus";
         public const string Item_SwitchAction = "SwitchAction";
         public const string Item_ExternalVentValve = "Ext Vent Valve";
@@ -81,7 +81,7 @@ namespace IXVOTRA.BLL.Gas
             AddDataRow(dt, GasControlDataTable.Item_DO1, "", "DO1, ");
             AddDataRow(dt, GasControlDataTable.Item_DO2, "", "DO2, ");
             AddDataRow(dt, GasControlDataTable.Item_DI, "", "DI status");
-            AddDataRow(dt, GasControlDataTable.Item_FrontDoorOpendStatus, "", "Front Door Opened status");
+            AddDataRow(dt, GasControlDataTable.Item_FrontDoorOpenedStatus, "", "Front Door Opened status");
 
             AddDataRow(dt, GasControlDataTable.Item_SwitchStatusByte, "", "Switch status by electrical level, 0:low, 1:high");
             AddDataRow(dt, GasControlDataTable.Item_SwitchAction, "", "Switch action value, kPa, G/A");
@@ -116,12 +116,12 @@ namespace IXVOTRA.BLL.Gas
         /// <summary>
         /// An item with no matching row is skipped silently.
         /// </summary>
-        private static void UpdateDataRow(DataTable dt, string rowItemName, string rowValeText)
+        private static void UpdateDataRow(DataTable dt, string rowItemName, string rowValueText)
         {
             DataRow[] rows = dt.Select("Item='" + rowItemName?.Replace("'", "''") + "'");
             if (rows != null && rows.Length > 0)
             {
-                rows[0]["Value"] = rowValeText;
+                rows[0]["Value"] = rowValueText;
             }
         }
 
@@ -155,11 +155,11 @@ namespace IXVOTRA.BLL.Gas
             UpdateDataRow(dt, GasControlDataTable.Item_DO2, string.Format("0x{0:X2}", liveData.DO2));
             UpdateDataRow(dt, GasControlDataTable.Item_DI, string.Format("0x{0:X2}", liveData.DI));
             // The boolean is shown as "Open" or "Close".
-            UpdateDataRow(dt, GasControlDataTable.Item_FrontDoorOpendStatus, liveData.IsFrontDoorOpened ? "Open" : "Close");
+            UpdateDataRow(dt, GasControlDataTable.Item_FrontDoorOpenedStatus, liveData.IsFrontDoorOpened ? "Open" : "Close");
             UpdateDataRow(dt, GasControlDataTable.Item_SwitchStatusByte, string.Format("0x{0:X2}", liveData.SwitchStatusByte));
             UpdateDataRow(dt, GasControlDataTable.Item_SwitchAction, liveData.SwitchActionValue.ToString());
             // Rounds to at most two decimals, so 0.456 gives "0.46" and 1 gives "1".
-            UpdateDataRow(dt, GasControlDataTable.Item_ExternalVentValve, string.Format("{0:0.##}", liveData.ExternalVentValveOpendRatio));
+            UpdateDataRow(dt, GasControlDataTable.Item_ExternalVentValve, string.Format("{0:0.##}", liveData.ExternalVentValveOpenedRatio));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace IXVOTRA.BLL.Liquid
         public const string Item_SwitchByte = "SwitchByte";
         public const string Item_SwitchAction = "SwitchAction";
         public const string Item_ExternalVentValve = "Ext Vent Valve";
-        public const string Item_FrontDoorOpendStatus = "FrontDoor";
+        public const string Item_FrontDoorOpenedStatus = "FrontDoor";
 
         /// <summary>
         /// Creat a DataTable with columns: Item,Value \ Note
@@ -71,7 +71,7 @@ namespace IXVOTRA.BLL.Liquid
             AddDataRow(dt, Item_SwitchByte, "", "Switch Status Byte:  BIT0: 0：low level；1：high level; BIT1-BIT2:  0：None；1：High；2：Low");
             AddDataRow(dt, Item_SwitchAction, "", "Switch action pressure kPa");
             AddDataRow(dt, Item_ExternalVentValve, "", "External Vent valve status, (0~1)");
-            AddDataRow(dt, Item_FrontDoorOpendStatus, "", "Front Door Opened status");
+            AddDataRow(dt, Item_FrontDoorOpenedStatus, "", "Front Door Opened status");
 
             return dt;
         }
@@ -118,15 +118,15 @@ namespace IXVOTRA.BLL.Liquid
         /// </summary>
         /// <param name="dt">DataTable</param>
         /// <param name="rowItemName">Find the Item</param>
-        /// <param name="rowValeText">The data to update</param>
-        private static void UpdateDataRow(DataTable dt, string rowItemName, string rowValeText)
+        /// <param name="rowValueText">The data to update</param>
+        private static void UpdateDataRow(DataTable dt, string rowItemName, string rowValueText)
         {
             DataRow[] arrRow = dt.Select("Item='" + rowItemName + "'");
             // A name without a row is skipped silently, so a constant left out of NewDataTable
             // never shows a value.
             if (null != arrRow && arrRow.Length > 0)
             {
-                arrRow[0]["Value"] = rowValeText;
+                arrRow[0]["Value"] = rowValueText;
             }
         }
 
@@ -160,8 +160,8 @@ namespace IXVOTRA.BLL.Liquid
             UpdateDataRow(dt, Item_SwitchAction, liveData.SwitchActionValue.ToString());
             // This keeps at most two decimals and drops trailing zeros, e.g. 0.5 gives "0.5", 1
             // gives "1" and 0.333 gives "0.33".
-            UpdateDataRow(dt, Item_ExternalVentValve, String.Format("{0:0.##}", liveData.ExternalVentValveOpendRatio));
-            UpdateDataRow(dt, Item_FrontDoorOpendStatus, liveData.IsFrontDoorOpened ? "Open" : "Close");
+            UpdateDataRow(dt, Item_ExternalVentValve, String.Format("{0:0.##}", liveData.ExternalVentValveOpenedRatio));
+            UpdateDataRow(dt, Item_FrontDoorOpenedStatus, liveData.IsFrontDoorOpened ? "Open" : "Close");
         }
     }
 }

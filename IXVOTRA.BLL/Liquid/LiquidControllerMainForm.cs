@@ -249,7 +249,7 @@ namespace IXVOTRA.BLL.Liquid
         private void btnFan_Click(object sender, EventArgs e)
         {
             // Progress is polled only when the board accepted the suction start.
-            if(this.LiquidController.LiquidBoard.StartAuxiliaryliquidsuctionTask())
+            if(this.LiquidController.LiquidBoard.StartAuxiliaryLiquidSuctionTask())
             {
                 // Runs on a pool thread, so every text box write goes through Invoke.
                 Task.Run(async () =>
@@ -259,17 +259,17 @@ namespace IXVOTRA.BLL.Liquid
                     // or after progress 100 has been shown.
                     while (true)
                     {
-                        int progerss = this.LiquidController.LiquidBoard.ControlExecutingProgress;
+                        int progress = this.LiquidController.LiquidBoard.ControlExecutingProgress;
                         if (this.LiquidController.LiquidBoard.Status != ControlBoard.ControlBoardStatus.LiquidSuctionCtrl_Executing ||
-                              progerss > 100)
+                              progress > 100)
                         {
                             break;
                         }
                         this.txtFanRatio.Invoke(() =>
                         {
-                            this.txtFanRatio.Text = progerss.ToString();
+                            this.txtFanRatio.Text = progress.ToString();
                         });
-                        if (progerss == 100)
+                        if (progress == 100)
                         {
                             break;
                         }

@@ -583,7 +583,7 @@ namespace IXVOTRA.BLL.NngService
                     var isTurnOn = WlanManager.Instance.WlanIsTurnOn(new Guid(wifi.WlanInterfaceGuid));
 
                     //turn on/off wlan modle
-                    var networkConnection = UserConfigManager.GetWALNConfig();
+                    var networkConnection = UserConfigManager.GetWLANConfig();
                     // Applies the stored WLAN setting. When enabled, the radio is turned on only
                     // if it is off. When disabled, turn-off is always requested.
                     if (networkConnection.Enable)
@@ -651,7 +651,7 @@ namespace IXVOTRA.BLL.NngService
             }
         }
 
-        private static void WifiPowerStateChange(object send, bool state)
+        private static void WifiPowerStateChange(object sender, bool state)
         {
             try
             {

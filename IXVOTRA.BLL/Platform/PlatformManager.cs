@@ -14,7 +14,7 @@ namespace IXVOTRA.Platform
         public static void PowerOnController() => SimulatedBoard.Instance.PowerOn();
 
         /// <summary>Powers the board off.</summary>
-        public static void Unitialize()
+        public static void UnInitialize()
         {
             SimulatedBoard.Instance.PowerOff();
         }

@@ -30,7 +30,7 @@ namespace IXVOTRA.BLL.Controller.Board
         public BoardConnectionStatus ConnectionStatus { get; private set; } = BoardConnectionStatus.Disconnected;
         public string SerialNumber { get; private set; }
         public Action<PressureModule, ControlBoard> PressureModuleConfigLoadingHandle { get; set; }
-        public event Action<ControlBoard, TelveriaPressureModule, bool> OnControlableModulesChanged;
+        public event Action<ControlBoard, TelveriaPressureModule, bool> OnControllableModulesChanged;
         public event Action<ControlBoard, PressureFunctionalItem> OnControllingFunctionItemChanged;
         /// <summary>Called after each live-data update of the daemon.</summary>
         public Action<ControlBoard> OnLivedataUpdating { get; set; }
@@ -97,7 +97,7 @@ namespace IXVOTRA.BLL.Controller.Board
                 foreach (var pm in Modules.Where(o => o.IsOnline))
                 {
                     PressureModuleConfigLoadingHandle?.Invoke(pm, this);
-                    if (pm is TelveriaPressureModule tpm && IsControllable(tpm)) RaiseControlableModulesChanged(tpm, true);
+                    if (pm is TelveriaPressureModule tpm && IsControllable(tpm)) RaiseControllableModulesChanged(tpm, true);
                 }
                 UpdateLivedata(Device.Read());
             }
@@ -108,7 +108,7 @@ namespace IXVOTRA.BLL.Controller.Board
 
         protected virtual bool IsControllable(TelveriaPressureModule pm) => pm.IsInnerModule;
 
-        protected void RaiseControlableModulesChanged(TelveriaPressureModule pm, bool isAdd) => OnControlableModulesChanged?.Invoke(this, pm, isAdd);
+        protected void RaiseControllableModulesChanged(TelveriaPressureModule pm, bool isAdd) => OnControllableModulesChanged?.Invoke(this, pm, isAdd);
 
         /// <summary>Stops the daemon and leaves the board idle.</summary>
         public bool UnInitialize()

@@ -88,7 +88,7 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
                 IsFrontDoorOpened = s.IsDoorOpen,
                 SwitchStatusByte = s.Valves,
                 SwitchActionValue = SwitchAction.Value,
-                ExternalVentValveOpendRatio = s.Mode == SimulatedMode.Vent ? 1 : 0,
+                ExternalVentValveOpenedRatio = s.Mode == SimulatedMode.Vent ? 1 : 0,
             };
         }
     }
@@ -109,6 +109,6 @@ namespace IXVOTRA.BLL.Controller.Gas.Board
         public int DO1, DO2, DI;
         public bool IsFrontDoorOpened;
         public int SwitchStatusByte, SwitchActionValue;
-        public float ExternalVentValveOpendRatio;
+        public float ExternalVentValveOpenedRatio;
     }
 }

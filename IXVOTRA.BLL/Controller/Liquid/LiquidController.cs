@@ -39,8 +39,8 @@ namespace IXVOTRA.BLL.Controller.Liquid {
         public override bool Initialize(Action<PressureModule, ControlBoard> pressureModuleConfigLoadingHandle) {
             this.Board.PressureModuleConfigLoadingHandle = pressureModuleConfigLoadingHandle;
             // Unsubscribe first so calling Initialize again does not attach the handlers twice.
-            this.Board.OnControlableModulesChanged -= Board_OnControlableModulesChanged;
-            this.Board.OnControlableModulesChanged += Board_OnControlableModulesChanged;
+            this.Board.OnControllableModulesChanged -= Board_OnControllableModulesChanged;
+            this.Board.OnControllableModulesChanged += Board_OnControllableModulesChanged;
             this.Board.OnControllingFunctionItemChanged -= Board_OnControllingFunctionItemChanged;
             this.Board.OnControllingFunctionItemChanged += Board_OnControllingFunctionItemChanged;
             // Assigned rather than added, so it replaces any earlier live-data handler.
@@ -63,14 +63,14 @@ namespace IXVOTRA.BLL.Controller.Liquid {
         }
 
         private void Board_OnControllingFunctionItemChanged(ControlBoard sender, PressureFunctionalItem theNewFuncItem) {
-            SetControlFunctionItemStabilty();
+            SetControlFunctionItemStability();
         }
 
         /// <summary>
         /// The selected item's range span, in kPa, is the basis for the stability value. That same
         /// kPa value then caps filter deltas on online modules, and only on the first external one.
         /// </summary>
-        private void SetControlFunctionItemStabilty() {
+        private void SetControlFunctionItemStability() {
             double singleSideStability = PressureUnit.ConverttoKPa(
                 this.SelectedControllingFuncItem.Range.Span,
                 this.SelectedControllingFuncItem.PUnit);
@@ -100,7 +100,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
             }
         }
 
-        private void Board_OnControlableModulesChanged(ControlBoard sender, TelveriaPressureModule pm, bool isAdd) {
+        private void Board_OnControllableModulesChanged(ControlBoard sender, TelveriaPressureModule pm, bool isAdd) {
             if (isAdd) {
                 if (LiquidBoard.IPMH == pm) {
                     int line = 1;
@@ -108,7 +108,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                         // Logical ids are 21, 22, ... for IPMH items and 41, 42, ... for the
                         // external module's.
                         item.LogicalId = 20 + line++;
-                        _ControlableFuncItems.Add(item);
+                        _ControllableFuncItems.Add(item);
                     }
                     pm.Channel.SetIsAutoRangeEnabled(this.ControlOption.RangeSelectionMode == RangeSelectionMode.Auto);
                 }
@@ -116,14 +116,14 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                     int line = 1;
                     foreach (var item in pm.Channel.PressureFunctionalItems) {
                         item.LogicalId = 40 + line++;
-                        _ControlableFuncItems.Add(item);
+                        _ControllableFuncItems.Add(item);
                     }
                     pm.Channel.SetIsAutoRangeEnabled(this.ControlOption.RangeSelectionMode == RangeSelectionMode.Auto);
                 }
             } else {
                 // Auto-range items stay in the controllable list when a module is removed.
                 foreach (var item in pm.Channel.PressureFunctionalItems.Where(o => { return !(o is PressureFunctionalItem_AutoRange); })) {
-                    _ControlableFuncItems.Remove(item);
+                    _ControllableFuncItems.Remove(item);
                 }
                 // If the removed external module held the controlling item, control falls back to
                 // the first IPMH item, provided IPMH is online.
@@ -230,7 +230,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                     }
                 }
                 this.ControlOption = option;
-                SetControlFunctionItemStabilty();
+                SetControlFunctionItemStability();
                 this.Board.SetAutoZeroEnable(this.ControlOption.IsAutoZero);
                 if (reInstallTargetPressure) {
                     // Target is re-sent, keeping control active only if it was running. The switch

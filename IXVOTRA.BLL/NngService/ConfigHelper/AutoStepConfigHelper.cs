@@ -77,7 +77,7 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
                 lrv = setpointRangeInfo.Lrv;
             }
 
-            if (XMath.IsGreater(urv, setpointRangeInfo.UrvWithouSetpointLimit))
+            if (XMath.IsGreater(urv, setpointRangeInfo.UrvWithoutSetpointLimit))
             {
                 urv = setpointRangeInfo.Urv;
             }
@@ -87,13 +87,13 @@ namespace IXVOTRA.BLL.NngService.ConfigHelper
                 case StepMode.Custom:
                     // Custom points get the same gauge shift and rounding. Points outside [lrv,
                     // urv] are dropped after clamping, so the list may end up empty.
-                    var convertedPonts = config.CustomPoints_kPa.Select(o =>
+                    var convertedPoints = config.CustomPoints_kPa.Select(o =>
                     {
                         if (pType == PressureType.Gauge)
                             o += 100;
                         return Math.Round(PressureUnit.ConvertFromKPa(o, unit), decimals);
                     }).ToList();
-                    option = new CustomAutoStepOption(config.TravelMode, config.DwellTimeSeconds, config.Cycles, config.CyclesIntervalTimeSeconds, lrv, urv, unit, pType, convertedPonts.Where(o => o >= lrv && o <= urv).ToList());
+                    option = new CustomAutoStepOption(config.TravelMode, config.DwellTimeSeconds, config.Cycles, config.CyclesIntervalTimeSeconds, lrv, urv, unit, pType, convertedPoints.Where(o => o >= lrv && o <= urv).ToList());
                     break;
                 case StepMode.PointCount:
                     option = new AutoStepOption(config.StepMode, config.TravelMode, config.DwellTimeSeconds, config.Cycles, config.CyclesIntervalTimeSeconds, lrv, urv, unit, pType, config.PointCount);

@@ -51,7 +51,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
             {
                 exA.IsOnline = s.IsExternalModuleAttached;
                 if (exA.IsOnline) PressureModuleConfigLoadingHandle?.Invoke(exA, this);
-                RaiseControlableModulesChanged(exA, exA.IsOnline);
+                RaiseControllableModulesChanged(exA, exA.IsOnline);
             }
             SetPV(IPMH, s.Pressure_kPa);
             SetPV(IPML, Math.Min(1000, s.Pressure_kPa));
@@ -78,7 +78,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
                 ATMReferenceType = 1,
                 SwitchByte = s.Valves,
                 SwitchActionValue = SwitchAction.Value,
-                ExternalVentValveOpendRatio = s.Mode == SimulatedMode.Vent ? 1 : 0,
+                ExternalVentValveOpenedRatio = s.Mode == SimulatedMode.Vent ? 1 : 0,
                 IsFrontDoorOpened = s.IsDoorOpen,
                 CtrlInformationData = new CtrlInformationData { OpenCloseValves = s.Valves },
                 AccumulatorPressure = (float)s.Accumulator_kPa,
@@ -184,7 +184,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
         }
 
         /// <summary>Draws liquid in with the auxiliary pump; false when the board does not answer.</summary>
-        public bool StartAuxiliaryliquidsuctionTask()
+        public bool StartAuxiliaryLiquidSuctionTask()
         {
             if (!Device.Answers) return false;
             Device.StartTask("LiquidSuction", s => Math.Min(100, s.Progress + 5));
@@ -207,7 +207,7 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
         /// <summary>0 None, 1 OnChip, 2 InnerHighBarometer, 3 ExA, 4 ExB.</summary>
         public int ATMReferenceType;
         public int SwitchByte, SwitchActionValue;
-        public float ExternalVentValveOpendRatio;
+        public float ExternalVentValveOpenedRatio;
         public bool IsFrontDoorOpened;
         public CtrlInformationData CtrlInformationData = new CtrlInformationData();
         public float AccumulatorPressure, PumpRpm, PistonRpm, PumpCurrent, VinH, VoutH, VinL, VoutL, HighPMPressure, LowPMPressure;

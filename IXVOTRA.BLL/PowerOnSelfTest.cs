@@ -7,7 +7,7 @@ namespace IXVOTRA.BLL
     /// <summary>
     /// 开机自检测试
     /// </summary>
-    internal class PowerOnSeflTest
+    internal class PowerOnSelfTest
     {
         private static int _Progress;
         public static int Progress
