@@ -74,13 +74,13 @@ namespace IXVOTRA.BLL
                 UserConfigManager.LoadConfig();
 
                 //加载自定义单位消息
-                var countUnitConfig = UserConfigManager.GetCustomPressureUnitConfig();
+                var customUnitConfig = UserConfigManager.GetCustomPressureUnitConfig();
                 List<PressureUnit> units = new List<PressureUnit>();
-                foreach (var countUnit in countUnitConfig.CustomUnits)
+                foreach (var customUnit in customUnitConfig.CustomUnits)
                 {
                     // Each custom unit's factor is taken relative to its reference unit as Factor
                     // / RefFactor. For example, 1000 / 1 gives 1000.
-                    units.Add(new PressureUnit(countUnit.Id, countUnit.Name, countUnit.RefUnit, countUnit.Factor / countUnit.RefFactor) { IsCustomized = true });
+                    units.Add(new PressureUnit(customUnit.Id, customUnit.Name, customUnit.RefUnit, customUnit.Factor / customUnit.RefFactor) { IsCustomized = true });
                 }
                 PressureUnit.RegisterCustomUnits(units.ToArray());
 
@@ -134,8 +134,8 @@ namespace IXVOTRA.BLL
                 // 添加扩展接口
                 if (controller is LiquidController)
                 {
-                    ZeroReturnerInterface zeroReturnManager = new ZeroReturnerInterface(controller as LiquidController);
-                    ExtendInterfaceService.Instance.RegisterInterface(zeroReturnManager);
+                    ZeroReturnerInterface zeroReturnerInterface = new ZeroReturnerInterface(controller as LiquidController);
+                    ExtendInterfaceService.Instance.RegisterInterface(zeroReturnerInterface);
                 }
                 else
                 {

@@ -114,11 +114,11 @@ namespace IXVOTRA.BLL.Gas
                 column.SortMode = DataGridViewColumnSortMode.NotSortable;
             }
 
-            var newDgvDefaultCellStyle = new DataGridViewCellStyle();
-            newDgvDefaultCellStyle.Font = new Font("Arial Unicode", 14, FontStyle.Bold);
-            newDgvDefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
+            var columnHeaderStyle = new DataGridViewCellStyle();
+            columnHeaderStyle.Font = new Font("Arial Unicode", 14, FontStyle.Bold);
+            columnHeaderStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
 
-            this.dgvData.ColumnHeadersDefaultCellStyle = newDgvDefaultCellStyle;
+            this.dgvData.ColumnHeadersDefaultCellStyle = columnHeaderStyle;
             this.dgvData.ColumnHeadersHeight = 40;
 
             // Fixed widths are applied only when the table produced at least three columns.

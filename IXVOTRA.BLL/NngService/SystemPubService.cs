@@ -263,17 +263,17 @@ namespace IXVOTRA.BLL.NngService
 
                 // Only Tracking-level entries are published. The full current set goes out every
                 // pass, even when it is empty.
-                var prmDic = LiveDiagnosis.ExceptionMgr.ExceptionDictionary.Where(o => o.Value.Loglevel == ExceptionLogLevel.Tracking);
+                var trackingItems = LiveDiagnosis.ExceptionMgr.ExceptionDictionary.Where(o => o.Value.Loglevel == ExceptionLogLevel.Tracking);
 
-                foreach (var prmDir in prmDic)
+                foreach (var entry in trackingItems)
                 {
                     diagnosisCollections.DiagnosisList.Add(new NngDiagnosis()
                     {
-                        ExceptionCode = prmDir.Value.ErrorCode,
+                        ExceptionCode = entry.Value.ErrorCode,
                         ExceptionTriggerType = TriggerType.Tracking,
-                        Level = prmDir.Value.ExceptionLevel,
-                        ExceptionParams = prmDir.Value.Params?.ToList() ?? new List<string>(),
-                        ExceptionDateTime = prmDir.Value.ExceptionDateTime
+                        Level = entry.Value.ExceptionLevel,
+                        ExceptionParams = entry.Value.Params?.ToList() ?? new List<string>(),
+                        ExceptionDateTime = entry.Value.ExceptionDateTime
                     });
                 }
 
@@ -321,13 +321,13 @@ namespace IXVOTRA.BLL.NngService
                 #region Date/Time
                 var personalizationConfig = UserConfigManager.GetPersonalizationConfig();
                 // Local time, taken once per message.
-                var timeSpan = DateTime.Now;
+                var now = DateTime.Now;
                 var dateFormat = personalizationConfig.DateFormat;
                 var timeFormat = personalizationConfig.TimeFormat;
 
                 sysInfo.DateTimeInfo = new NngDateTimeInfo()
                 {
-                    DateTimeNow = timeSpan,
+                    DateTimeNow = now,
                     DateFormat = personalizationConfig.DateFormat,
                     TimeFormat = personalizationConfig.TimeFormat
                 };

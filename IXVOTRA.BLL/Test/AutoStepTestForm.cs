@@ -20,12 +20,12 @@ namespace IXVOTRA.BLL.Test
 
             btnPause.Visible = false; btnStart.Text = "Start";
 
-            int startPoint = 0;
-            int endPoint = 10;
+            int cycles = 0;
+            int dwellTimeSeconds = 10;
 
-            // The end point comes before the start point in the argument list: 10 then 0, in kPa
-            // gauge, stepping up and down.
-            AutoStepOption option = new AutoStepOption(StepMode.UpAndDown, TravelMode.Linear, endPoint, startPoint, 0, 0, 8000, PressureUnit.kPa, PressureType.Gauge, 5);
+            // Dwell 10 s at each point, cycles 0 (run once), no interval; 0 to 8000 kPa gauge in 5
+            // points, stepping up and down.
+            AutoStepOption option = new AutoStepOption(StepMode.UpAndDown, TravelMode.Linear, dwellTimeSeconds, cycles, 0, 0, 8000, PressureUnit.kPa, PressureType.Gauge, 5);
             AutoStepManager.Instance.SetOption(option).SetOutput(controller);
             // The manager is a singleton, so each handler is removed before being added. This
             // keeps a reopened form from stacking duplicate handlers.

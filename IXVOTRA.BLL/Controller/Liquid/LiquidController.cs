@@ -71,11 +71,11 @@ namespace IXVOTRA.BLL.Controller.Liquid {
         /// kPa value then caps filter deltas on online modules, and only on the first external one.
         /// </summary>
         private void SetControlFunctionItemStability() {
-            double singleSideStability = PressureUnit.ConverttoKPa(
+            double span_kPa = PressureUnit.ConverttoKPa(
                 this.SelectedControllingFuncItem.Range.Span,
                 this.SelectedControllingFuncItem.PUnit);
             double stabilitykPaValue
-                = this.ControlOption.StabilityOption.GetStabilityValuekPaInSingleSide(singleSideStability);
+                = this.ControlOption.StabilityOption.GetStabilityValuekPaInSingleSide(span_kPa);
             this.Board.SetControlStabilityConfig(
                 stabilitykPaValue,
                 this.ControlOption.StabilityOption.StabilityTimeSeconds);
@@ -296,7 +296,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
             const float piston_UpperLimit = 56f;
             const double pistonPositionUnit_ml_mm_1 = 0.000164d;
             double pistonPosition_mm = 0d;
-            const double reciprocationControlPositiveBiasData_mbar = 1000d; //设定：正偏置数据，用于往复控制功能判断
+            const double reciprocationControlPositiveBiasData_kPa = 1000d; //设定：正偏置数据，用于往复控制功能判断
             const float piston_LowerLimit_params_1 = 1.05f;
             const double piston_LowerLimit_params_2 = 8d;
             while (true) {
@@ -309,20 +309,20 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                         Thread.Sleep(300);
                         continue;
                     }
-                    float currentPressureUpperLimit_mbar = (float)LiquidBoard.IPML.Channel.SelectedPressureFunctionalItem.InnerRange.URV_kPa;
+                    float currentPressureUpperLimit_kPa = (float)LiquidBoard.IPML.Channel.SelectedPressureFunctionalItem.InnerRange.URV_kPa;
                     Xmas12.Core.PressureType currentUpperRangePressureType = LiquidBoard.IPML.Channel.PType;
                     if (this.PressureType != currentUpperRangePressureType && currentUpperRangePressureType == Xmas12.Core.PressureType.Gauge) {
                         // When the controller's pressure type differs from a Gauge module's, the
                         // limit is lowered by 100 before both run checks use it.
-                        currentPressureUpperLimit_mbar -= 100f;
+                        currentPressureUpperLimit_kPa -= 100f;
                     }
-                    float reciprocationControlPresetTargetPressure_mbar = this.LiquidBoard.Livedata.Target;
+                    float reciprocationControlPresetTargetPressure_kPa = this.LiquidBoard.Livedata.Target;
                     // Upper-limit run starts only when the controller is running, bit 0 of
                     // OpenCloseValves is clear, pressure is still below target, and the piston is
                     // beyond 56 mm.
                     if (this.Status == ControllerRunningStatus.Running
                         && (LiquidBoard.Livedata.CtrlInformationData.OpenCloseValves & 1) == 0
-                        && LiquidBoard.Livedata.Pressure < reciprocationControlPresetTargetPressure_mbar
+                        && LiquidBoard.Livedata.Pressure < reciprocationControlPresetTargetPressure_kPa
                         && pistonPosition_mm > piston_UpperLimit) {
                         // Each run logs to a new GUID-named file under logs, three directories
                         // above CurrentPath. Files are never removed here.
@@ -336,8 +336,8 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                         using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite, 4096, FileOptions.WriteThrough)) {
                             if (LiquidBoard.ReciprocationControlInUpperLimit(
                                     this.Status,
-                                    currentPressureUpperLimit_mbar,
-                                    reciprocationControlPresetTargetPressure_mbar,
+                                    currentPressureUpperLimit_kPa,
+                                    reciprocationControlPresetTargetPressure_kPa,
                                     ReciprocationExtValveTurnOff,
                                     ReciprocationExtValveTurnOn,
                                     fs)) {
@@ -356,7 +356,7 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                                         fs?.Write(Encoding.UTF8.GetBytes("100%完成"));
                                         // Re-sends the target with 0 as second argument before
                                         // stopping the task.
-                                        this.Board.ControlCommands.SetToControl(reciprocationControlPresetTargetPressure_mbar, 0f);
+                                        this.Board.ControlCommands.SetToControl(reciprocationControlPresetTargetPressure_kPa, 0f);
                                         this.Board.StopCurrentControlTask();
                                         break;
                                     } else if (Status == ControllerRunningStatus.Running && ControlExecutingProgress > 100) {
@@ -375,12 +375,12 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                     // Lower piston threshold rises with pressure and is 8 mm when pressure equals
                     // the limit. E.g. pressure 1000 with limit 5000 gives -4000 × 0.000164 × 1.05
                     // + 8 ≈ 7.31 mm. Pressure above the limit pushes it past 8.
-                    double piston_LowerLimit = (LiquidBoard.Livedata.Pressure - currentPressureUpperLimit_mbar) * pistonPositionUnit_ml_mm_1 * piston_LowerLimit_params_1 + piston_LowerLimit_params_2;
+                    double piston_LowerLimit = (LiquidBoard.Livedata.Pressure - currentPressureUpperLimit_kPa) * pistonPositionUnit_ml_mm_1 * piston_LowerLimit_params_1 + piston_LowerLimit_params_2;
                     // Lower-limit run starts while venting, or while running with pressure more
                     // than 1000 over target. In both cases bit 0 must be clear and the piston
                     // below the computed threshold.
                     if (((this.Status == ControllerRunningStatus.Running
-                            && LiquidBoard.Livedata.Pressure - reciprocationControlPositiveBiasData_mbar > reciprocationControlPresetTargetPressure_mbar)
+                            && LiquidBoard.Livedata.Pressure - reciprocationControlPositiveBiasData_kPa > reciprocationControlPresetTargetPressure_kPa)
                         || (this.Status == ControllerRunningStatus.Venting))
                         && (LiquidBoard.Livedata.CtrlInformationData.OpenCloseValves & 1) == 0
                         && pistonPosition_mm < piston_LowerLimit
@@ -396,8 +396,8 @@ namespace IXVOTRA.BLL.Controller.Liquid {
                         }
                         using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite, 4096, FileOptions.WriteThrough)) {
                             if (LiquidBoard.ReciprocationControlInLowerLimit(
-                               s, currentPressureUpperLimit_mbar,
-                               reciprocationControlPresetTargetPressure_mbar,
+                               s, currentPressureUpperLimit_kPa,
+                               reciprocationControlPresetTargetPressure_kPa,
                                piston_UpperLimit,
                                ReciprocationExtValveTurnOff,
                                ReciprocationExtValveTurnOn,

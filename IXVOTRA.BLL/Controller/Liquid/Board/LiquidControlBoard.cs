@@ -156,15 +156,15 @@ namespace IXVOTRA.BLL.Controller.Liquid.Board
         /// close, the piston draws back to the middle while the board holds the pressure, then the
         /// valves open again. Progress reaches 100 when the piston is back.
         /// </summary>
-        public bool ReciprocationControlInUpperLimit(ControllerRunningStatus status, float upperLimit_mbar, float target_mbar, Action valvesOff, Func<bool> valvesOn, FileStream log)
+        public bool ReciprocationControlInUpperLimit(ControllerRunningStatus status, float upperLimit_kPa, float target_kPa, Action valvesOff, Func<bool> valvesOn, FileStream log)
         {
-            return Reciprocate(status, 30, $"upper: limit {upperLimit_mbar}, target {target_mbar}", valvesOff, valvesOn, log);
+            return Reciprocate(status, 30, $"upper: limit {upperLimit_kPa}, target {target_kPa}", valvesOff, valvesOn, log);
         }
 
         /// <summary>The piston is near its lower end: it is pushed back up to the middle in the same way.</summary>
-        public bool ReciprocationControlInLowerLimit(ControllerRunningStatus status, float upperLimit_mbar, float target_mbar, float pistonUpperLimit_mm, Action valvesOff, Func<bool> valvesOn, FileStream log)
+        public bool ReciprocationControlInLowerLimit(ControllerRunningStatus status, float upperLimit_kPa, float target_kPa, float pistonUpperLimit_mm, Action valvesOff, Func<bool> valvesOn, FileStream log)
         {
-            return Reciprocate(status, pistonUpperLimit_mm / 2, $"lower: limit {upperLimit_mbar}, target {target_mbar}", valvesOff, valvesOn, log);
+            return Reciprocate(status, pistonUpperLimit_mm / 2, $"lower: limit {upperLimit_kPa}, target {target_kPa}", valvesOff, valvesOn, log);
         }
 
         private bool Reciprocate(ControllerRunningStatus status, double piston_mm, string text, Action valvesOff, Func<bool> valvesOn, FileStream log)
