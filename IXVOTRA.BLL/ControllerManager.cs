@@ -51,12 +51,10 @@ namespace IXVOTRA.BLL
             // Up to 10 attempts one second apart, about 10 s in all. If every attempt fails, the
             // versions stay at XVersion.Default and the controller type is still chosen from them.
             int loop = 0;
-            bool isSucceed = false;
             while (loop++ < 10)
             {
                 if (ControlBoard.GetVersions(out boardVersion, out fwVersion, out boardFirmwareVersion, out sensorBundleVersion))
                 {
-                    isSucceed = true;
                     LogHelper.Info("Controller board connected: {0}, {1}", boardVersion, fwVersion);
                     break;
                 }
@@ -95,8 +93,7 @@ namespace IXVOTRA.BLL
 
                     XVersion deviceVersion;
                     string serialNumber;
-                    var ret = ControlBoard.CheckConnection(out deviceVersion, out serialNumber);
-                    if (ret)
+                    if (ControlBoard.CheckConnection(out deviceVersion, out serialNumber))
                     {
                         // The same board, meaning the same non-empty serial compared
                         // case-insensitively, only resumes its daemon. A different or unknown

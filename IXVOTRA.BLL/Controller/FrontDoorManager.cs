@@ -78,9 +78,7 @@ namespace IXVOTRA.BLL.Controller
                 if (signalled == 1) break;
             }
             ExecuteStage = FrontDoorExecuteStage.Executing;
-            var task = OnFrontDoorOpeningTaskMethod;
-            var context = new FrontDoorRunningContext(this);
-            task?.Invoke(context);
+            OnFrontDoorOpeningTaskMethod?.Invoke(new FrontDoorRunningContext(this));
             ExecuteStage = _ClosedEvent.WaitOne(0) ? FrontDoorExecuteStage.Interrupted : FrontDoorExecuteStage.Finished;
             if (ExecuteStage == FrontDoorExecuteStage.Finished) Progress = 100;
         }

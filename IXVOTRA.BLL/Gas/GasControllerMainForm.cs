@@ -191,9 +191,7 @@ namespace IXVOTRA.BLL.Gas
             if (null == dataTable)
                 return;
 
-            var livedata = GasControlBoard.Instance.Livedata;
-
-            GasControlDataTable.UpdateDataRows(dataTable, livedata);
+            GasControlDataTable.UpdateDataRows(dataTable, GasControlBoard.Instance.Livedata);
         }
         #endregion
 

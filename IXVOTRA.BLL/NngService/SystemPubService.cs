@@ -322,8 +322,6 @@ namespace IXVOTRA.BLL.NngService
                 var personalizationConfig = UserConfigManager.GetPersonalizationConfig();
                 // Local time, taken once per message.
                 var now = DateTime.Now;
-                var dateFormat = personalizationConfig.DateFormat;
-                var timeFormat = personalizationConfig.TimeFormat;
 
                 sysInfo.DateTimeInfo = new NngDateTimeInfo()
                 {
@@ -625,13 +623,7 @@ namespace IXVOTRA.BLL.NngService
         /// </summary>
         private static void Instance_OnUsbDeviceRemoved(object sender, UsbDeviceWatcher.UsbDeviceStatusChangedEventArgs e)
         {
-            var index = ServiceManager.GPIBDeviceList.FindIndex(device =>
-            {
-                if (String.Equals(device.DeviceID, e.DeviceID))
-                    return true;
-                else
-                    return false;
-            });
+            var index = ServiceManager.GPIBDeviceList.FindIndex(device => String.Equals(device.DeviceID, e.DeviceID));
             if (index != -1)
             {
                 lock (ServiceManager.Lockobj) { ServiceManager.GPIBDeviceList.RemoveAt(index); }
@@ -656,7 +648,7 @@ namespace IXVOTRA.BLL.NngService
             try
             {
                 var nngWlan = new NngWlan();
-                nngWlan.WifiPowerStae = (state);
+                nngWlan.WifiPowerStae = state;
 
                 Send(Topic.LivePubWifiPowerState, nngWlan);
             }
