@@ -92,9 +92,8 @@ namespace IXVOTRA.BLL.Gas
             }
             else
             {
-                // -1 is Timeout.Infinite for both arguments, which halts callbacks without
-                // disposing the timer.
-                _UpdatingTimer?.Change(-1, -1);
+                // Timeout.Infinite for both arguments halts callbacks without disposing the timer.
+                _UpdatingTimer?.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
@@ -148,7 +147,7 @@ namespace IXVOTRA.BLL.Gas
             Task.Delay(1000).Wait();
             if (null == _UpdatingTimer && !this.IsDisposed)
             {
-                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, this.IsUpdateData ? 1000 : -1, 330);
+                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, this.IsUpdateData ? 1000 : Timeout.Infinite, 330);
             }
         }
 
@@ -177,7 +176,7 @@ namespace IXVOTRA.BLL.Gas
             }
             else
             {
-                _UpdatingTimer?.Change(-1, -1);
+                _UpdatingTimer?.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
@@ -322,7 +321,7 @@ namespace IXVOTRA.BLL.Gas
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            _UpdatingTimer?.Change(-1, -1);
+            _UpdatingTimer?.Change(Timeout.Infinite, Timeout.Infinite);
             _UpdatingTimer?.Dispose();
             _UpdatingTimer = null;
 

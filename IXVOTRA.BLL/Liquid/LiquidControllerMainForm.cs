@@ -60,7 +60,8 @@ namespace IXVOTRA.BLL.Liquid
 
         /// <summary>
         /// Turning updates on for the first time creates the timer on a background task. Later
-        /// toggles only restart or halt it. Change(-1, -1) halts the timer without disposing it.
+        /// toggles only restart or halt it. Change(Timeout.Infinite, Timeout.Infinite) halts the timer
+        /// without disposing it.
         /// </summary>
         private void chbUpdate_CheckedChanged(object sender, EventArgs e)
         {
@@ -79,7 +80,7 @@ namespace IXVOTRA.BLL.Liquid
             }
             else
             {
-                _UpdatingTimer?.Change(-1, -1);
+                _UpdatingTimer?.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
@@ -133,7 +134,7 @@ namespace IXVOTRA.BLL.Liquid
 
             if (_UpdatingTimer == null && !this.IsDisposed)
             {
-                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, this.IsUpdateData ? interval : -1, 300);
+                _UpdatingTimer = new System.Threading.Timer(UpdatingTask, null, this.IsUpdateData ? interval : Timeout.Infinite, 300);
             }
         }
 
@@ -169,7 +170,7 @@ namespace IXVOTRA.BLL.Liquid
             else
             {
                 // Once the grid is gone, stops further ticks instead of retrying.
-                _UpdatingTimer?.Change(-1, -1);
+                _UpdatingTimer?.Change(Timeout.Infinite, Timeout.Infinite);
             }
             #endregion
         }
@@ -299,7 +300,7 @@ namespace IXVOTRA.BLL.Liquid
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            _UpdatingTimer?.Change(-1, -1);
+            _UpdatingTimer?.Change(Timeout.Infinite, Timeout.Infinite);
             _UpdatingTimer?.Dispose();
             _UpdatingTimer = null;
             if (disposing && (components != null))
