@@ -3,7 +3,7 @@ using Configuration;
 
 namespace IXVOTRA.Tests
 {
-    /// <summary>The plain-.NET jobs of 002 Configuration. One class, so its tests run one at a time.</summary>
+    /// <summary>The plain-.NET jobs of Configuration. One class, so its tests run one at a time.</summary>
     public class ConfigurationTests
     {
         // SystemConfig reads this file once, on first use; every test writes it first.
